@@ -1,0 +1,152 @@
+using System.Collections;
+using System.Drawing;
+using System.Xml;
+
+namespace SegPlan.Data
+{
+    /// <summary>
+    /// Typed list of PointF with its own XML form. This form differs from the catalog "Point" form
+    /// read by the XmlNode constructor.
+    /// </summary>
+    public class clsPointFLine : CollectionBase, ISerializable
+    {
+        private const int _serializeVers = 0;
+
+        public clsPointFLine()
+        {
+        }
+
+        public clsPointFLine(int numEl)
+        {
+            for (var i = 0; i < numEl; i++)
+            {
+                Add(new PointF(0f, 0f));
+            }
+        }
+
+        public clsPointFLine(clsPointFLine Obj)
+        {
+            foreach (PointF obj in Obj)
+            {
+                Add(obj);
+            }
+        }
+
+        /// <summary>
+        /// Reads catalog "Point" children with x and y attributes. A missing attribute throws;
+        /// malformed numbers throw FormatException.
+        /// </summary>
+        public clsPointFLine(XmlNode lineNode)
+        {
+            var xmlNodeList = lineNode.SelectNodes("Point");
+            if (xmlNodeList != null)
+            {
+                foreach (XmlNode node in xmlNodeList)
+                {
+                    var value = (float)XmlConvert.ToDouble(node.Attributes.GetNamedItem("x").Value);
+                    var num = (float)XmlConvert.ToDouble(node.Attributes.GetNamedItem("y").Value);
+                    Add(new PointF(value, num));
+                }
+            }
+        }
+
+        public PointF this[int index] {
+            get => (PointF)List[index];
+            set => List[index] = value;
+        }
+
+        public PointF Add(PointF value)
+        {
+            List.Add(value);
+            return value;
+        }
+
+        public void AddRange(PointF[] values)
+        {
+            foreach (var value in values)
+            {
+                Add(value);
+            }
+        }
+
+        public bool Contains(PointF value)
+        {
+            return List.Contains(value);
+        }
+
+        public int IndexOf(PointF value)
+        {
+            return List.IndexOf(value);
+        }
+
+        public void Insert(int index, PointF value)
+        {
+            List.Insert(index, value);
+        }
+
+        public void Remove(PointF value)
+        {
+            List.Remove(value);
+        }
+
+        /// <summary>
+        /// Elements are written as PointF0, PointF1 and so on, but reading ignores the names and
+        /// takes every child in document order. Any non-element child, such as a comment, has no
+        /// attributes and throws.
+        /// </summary>
+        public bool XMLSerialize(bool bWrite, XmlDocument xDoc, XmlElement XElement)
+        {
+            var num = 0;
+            clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref num);
+            if (bWrite)
+            {
+                for (var i = 0; i < Count; i++)
+                {
+                    var obj = this[i];
+                    var element = xDoc.CreateElement("PointF" + i);
+                    var xmlAttribute = xDoc.CreateAttribute("x");
+                    xmlAttribute.Value = XmlConvert.ToString(obj.X);
+                    element.Attributes.Append(xmlAttribute);
+                    xmlAttribute = xDoc.CreateAttribute("y");
+                    xmlAttribute.Value = XmlConvert.ToString(obj.Y);
+                    element.Attributes.Append(xmlAttribute);
+                    XElement.AppendChild(element);
+                }
+            }
+            else
+            {
+                Clear();
+                foreach (XmlNode childNode in XElement.ChildNodes)
+                {
+                    var xmlAttribute = childNode.Attributes["x"];
+                    var value = XmlConvert.ToSingle(xmlAttribute.Value);
+                    xmlAttribute = childNode.Attributes["y"];
+                    var num1 = XmlConvert.ToSingle(xmlAttribute.Value);
+                    var obj = new PointF(value, num1);
+                    Add(obj);
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Integer variant for catalog lines: the values must be whole numbers, because ToInt32
+        /// rejects "1.5".
+        /// </summary>
+        public static clsPointLine ReadLine(XmlNode lineNode)
+        {
+            var clsPointLine = new clsPointLine();
+            var xmlNodeList = lineNode.SelectNodes("Point");
+            if (xmlNodeList != null)
+            {
+                foreach (XmlNode node in xmlNodeList)
+                {
+                    var value = XmlConvert.ToInt32(node.Attributes.GetNamedItem("x").Value);
+                    var num = XmlConvert.ToInt32(node.Attributes.GetNamedItem("y").Value);
+                    clsPointLine.Add(new Point(value, num));
+                }
+            }
+            return clsPointLine;
+        }
+    }
+}
