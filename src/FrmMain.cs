@@ -872,7 +872,7 @@ namespace SegPlan
 			// Makes the executable's folder the current directory so that relative file paths
 			// resolve against the program folder.
 			string exeFolder = Application.ExecutablePath;
-			exeFolder = exeFolder.Substring (0, exeFolder.LastIndexOf ('\\') + 1);
+			exeFolder = exeFolder.Substring (0, exeFolder.LastIndexOf (Path.DirectorySeparatorChar) + 1);
 			Directory.SetCurrentDirectory (exeFolder);
 
 			SuspendLayout ();

@@ -445,7 +445,26 @@ namespace SegPlan
         public static enumTemperatureUnits TemperatureUnit = enumTemperatureUnits.Celsius;
         public enum enumMeasures { Metric = 0, English = 1, System = 2 }
         public static enumMeasures Measures = enumMeasures.Metric;
+
+        /// <summary>
+        /// Indexes into the bitmap strips, the images FrmMain shows for the same commands.
+        /// </summary>
+        public enum enumImagePanel { impPanelProperties = 1, impErrorPanel = 2 }
+        public enum enumImageEdit { impDelete = 3 }
+        public enum enumImageFile { impFilePrintPreview = 7, impFilePrint = 8 }
+        public enum enumImageHelp { impHelpIndex = 0, impHelpDatasheetLink = 1 }
         #endregion
+    }
+
+    /// <summary>
+    /// The status bar's check icon; CheckedError_Free and CheckedWithErrors are other names for
+    /// CheckOk and CheckError.
+    /// </summary>
+    public enum enumCheckStateIcon
+    {
+        NoIcon, CheckOk, CheckError, CheckProg,
+        CheckedError_Free = CheckOk,
+        CheckedWithErrors = CheckError
     }
 
 }

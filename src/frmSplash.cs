@@ -27,13 +27,13 @@ namespace SegPlan {
 
       // An empty Limitation string means an edition without expiry, and the limitation labels keep
       // their designer visibility.
-      if (clsGlobals.Limitation.Length > 0) {
+      if (clsGlobals.C_StrLimitationDate.Length > 0) {
         _lblLimited.Visible = true;
         _lblLimitedInfo.Visible = true;
         _lblLimitationDate.Visible = true;
         // The value is parsed with German rules but shown in the current culture's short date
         // format.
-        DateTime limitationDate = DateTime.Parse(clsGlobals.Limitation, new CultureInfo("de-DE", true));
+        DateTime limitationDate = DateTime.Parse(clsGlobals.C_StrLimitationDate, new CultureInfo("de-DE", true));
         _lblLimitationDate.Text = limitationDate.ToString("d");
       }
       _lblInternalUse.Visible = false;

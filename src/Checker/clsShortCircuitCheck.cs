@@ -210,7 +210,7 @@ namespace SegPlan.Checker
         {
             // The verbose text is cleared only in verbose mode. Outside it, doOutCheckerResult
             // does not add to it either.
-            if (SegPlan.Document.clsGlobals.VerboseMode) _verboseText = "";
+            if (clsGlobals.VerboseMode) _verboseText = "";
 
             #region Check for max allowed current to the subsequential devices
 
@@ -223,7 +223,7 @@ namespace SegPlan.Checker
                 // becomes "350.0".
                 if (rootData.InputCurrentIs > objectDevPowerSupply.MinOuputCurrentValue)
                 {
-                    clsXmlErrorDesc localError = new clsXmlErrorDesc(SegPlan.Document.clsGlobals.ErrorDescs["errCurrentToHigh"]);
+                    clsXmlErrorDesc localError = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errCurrentToHigh"]);
                     double temp = objectDevPowerSupply.MinOuputCurrentValue * c_currFact;
                     string strMinOutputCurrentValue = temp.ToString(c_CFormat);
                     temp = rootData.InputCurrentIs * c_currFact;
@@ -259,9 +259,9 @@ namespace SegPlan.Checker
                 tmpRtfRows = tmpRtfRows + stdBodyTemplate;
             }
             _rtfReport = _rtfReport + tmpRtfRows;
-            if (SegPlan.Document.clsGlobals.VerboseMode && _verboseText.Length > 0)
+            if (clsGlobals.VerboseMode && _verboseText.Length > 0)
             {
-                _verboseText = SegPlan.Data.clsReport.RtfFilter("Analyse Information:\r\n") + _verboseText;
+                _verboseText = clsReport.RtfFilter("Analyse Information:\r\n") + _verboseText;
                 stdBodyTemplate = SegPlan.Resources.Report.RTF_stdBody;
                 stdBodyTemplate = stdBodyTemplate.Replace("$(stdBody)", _verboseText);
                 _rtfReport = _rtfReport + stdBodyTemplate;
@@ -332,7 +332,7 @@ namespace SegPlan.Checker
                 // again below, and the result is set to failed.
                 if (pdData.InputVoltageMust > pdData.InputVoltageIs)
                 {
-                    clsXmlErrorDesc localError = new SegPlan.Data.clsXmlErrorDesc(SegPlan.Document.clsGlobals.ErrorDescs["errVoltageToLow"]);
+                    clsXmlErrorDesc localError = new SegPlan.Data.clsXmlErrorDesc(clsGlobals.ErrorDescs["errVoltageToLow"]);
                     localError.Description.Help = string.Format(localError.Description.Help, strInputVoltageIs, strInputVoltageMust);
                     localError.Description.Text = SegPlan.Resources.Report.ShortCircuitErrorExtension + localError.Description.Text;
                     obj.Device.Errors.Add(localError);
@@ -359,7 +359,7 @@ namespace SegPlan.Checker
             foreach (SegPlan.Data.clsXmlErrorDesc error in obj.Device.Errors)
             {
                 _chkResult = enumCheckerResult.crFailed;
-                _rtfReportErrors += SegPlan.Data.clsReport.CreateErrorLine(Tag, error, "");
+                _rtfReportErrors += clsReport.CreateErrorLine(Tag, error, "");
             }
 
             foreach (clsCheckObj childObj in obj.Outs)
@@ -378,24 +378,24 @@ namespace SegPlan.Checker
             // same caller show as skipped.
             bSkipped = bSkipped ? true : bFailed;
 
-            if (SegPlan.Document.clsGlobals.VerboseMode)
+            if (clsGlobals.VerboseMode)
             {
                 if (pdData.VerboseTextMust.Length > 0)
                 {
-                    _verboseText += SegPlan.Data.clsReport.RtfFilter(obj.Key + " Must:\r\n");
+                    _verboseText += clsReport.RtfFilter(obj.Key + " Must:\r\n");
                     // CableData may be null, for example at the root. In that case only the device
                     // text is written.
-                    if (pdcData != null) _verboseText += SegPlan.Data.clsReport.RtfFilter("Cable:\r\n" + pdcData.VerboseTextMust);
-                    _verboseText += SegPlan.Data.clsReport.RtfFilter("Device:\r\n" + pdData.VerboseTextMust);
+                    if (pdcData != null) _verboseText += clsReport.RtfFilter("Cable:\r\n" + pdcData.VerboseTextMust);
+                    _verboseText += clsReport.RtfFilter("Device:\r\n" + pdData.VerboseTextMust);
                 }
                 if (pdData.VerboseTextIs.Length > 0)
                 {
-                    _verboseText += SegPlan.Data.clsReport.RtfFilter(obj.Key + " Is:\r\n");
-                    if (pdcData != null) _verboseText += SegPlan.Data.clsReport.RtfFilter("Cable:\r\n" + pdcData.VerboseTextIs);
-                    _verboseText += SegPlan.Data.clsReport.RtfFilter("Device:\r\n" + pdData.VerboseTextIs);
+                    _verboseText += clsReport.RtfFilter(obj.Key + " Is:\r\n");
+                    if (pdcData != null) _verboseText += clsReport.RtfFilter("Cable:\r\n" + pdcData.VerboseTextIs);
+                    _verboseText += clsReport.RtfFilter("Device:\r\n" + pdData.VerboseTextIs);
                 }
 
-                _verboseText += SegPlan.Data.clsReport.RtfFilter("\r\n");
+                _verboseText += clsReport.RtfFilter("\r\n");
             }
 
             return strCompleteLine.ToString();
@@ -423,7 +423,7 @@ namespace SegPlan.Checker
             }
 
             // getting in/out check status
-            SegPlan.Document.clsSegElement checkElement = SegPlan.Document.clsGlobals.CurrentEditDocument.ProjectData.Segment[Obj.Key];
+            SegPlan.Document.clsSegElement checkElement = clsGlobals.CurrentEditDocument.ProjectData.Segment[Obj.Key];
             if (null != checkElement)
             {
                 if (checkElement.Device.HasInConnected) bInConnected = true;
@@ -544,7 +544,7 @@ namespace SegPlan.Checker
             else
             {
                 // setze Tag in Template
-                tmpRtf = _rtfpdLineTempl.Replace("$(Tag)", Tag + ":" + SegPlan.Data.clsReport.RtfFilter(SegPlan.Resources.Report.Output));
+                tmpRtf = _rtfpdLineTempl.Replace("$(Tag)", Tag + ":" + clsReport.RtfFilter(SegPlan.Resources.Report.Output));
             }
 
             // skipped?

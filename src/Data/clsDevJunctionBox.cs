@@ -194,12 +194,12 @@ namespace SegPlan.Data
         /// </summary>
         public override CQuadripole Quadripole(ref CFreqParam f, double Temperature)
         {
-            PFMath.CComplexMatrix_2x2 A = CQuadripole.QuadSimple(ref f).A;
+            LORVINOR.PFMath.CComplexMatrix_2x2 A = CQuadripole.QuadSimple(ref f).A;
             if (Terminator != null && Terminator.Value == true)
             {
                 // The fixed arguments 100 and 1e-6 go to QuadTerminator. The device's own
                 // parameters do not change them.
-                PFMath.CComplexMatrix_2x2 B = CQuadripole.QuadTerminator(ref f, 100, 1e-6).A;
+                LORVINOR.PFMath.CComplexMatrix_2x2 B = CQuadripole.QuadTerminator(ref f, 100, 1e-6).A;
                 // A * B chains the two-ports: the pass-through first, then the terminator. Matrix
                 // products do not commute, so the order matters.
                 return new CQuadripole(ref f, A * B );

@@ -213,14 +213,14 @@ namespace SegPlan.Data
 		{
 			// AC_Resistance and AC_Inductivity must be defined on every power supply, because
 			// there is no null check here.
-			PFMath.CComplexMatrix_2x2 supplyMatrix = CQuadripole.QuadPowerSupply(ref f, GetParameterDouble("AC_Resistance").ValueScaled, GetParameterDouble("AC_Inductivity").ValueScaled).A;
+			LORVINOR.PFMath.CComplexMatrix_2x2 supplyMatrix = CQuadripole.QuadPowerSupply(ref f, GetParameterDouble("AC_Resistance").ValueScaled, GetParameterDouble("AC_Inductivity").ValueScaled).A;
 			// With no Terminator parameter, or one set to false, only the supply stage is
 			// returned.
 			if (Terminator == null)
 				return new CQuadripole(ref f, supplyMatrix);
 			if (! Terminator.Value)
 				return new CQuadripole(ref f, supplyMatrix);
-			PFMath.CComplexMatrix_2x2 terminatorMatrix = CQuadripole.QuadTerminator(ref f, 100d, 1e-06).A;
+			LORVINOR.PFMath.CComplexMatrix_2x2 terminatorMatrix = CQuadripole.QuadTerminator(ref f, 100d, 1e-06).A;
 			// The terminator stage is put in cascade after the supply by multiplying the chain
 			// matrices; the order of the factors matters.
 			return new CQuadripole(ref f, supplyMatrix * terminatorMatrix);

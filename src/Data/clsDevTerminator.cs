@@ -1,7 +1,6 @@
 using System.Xml;
 using System;
 
-using LORVINOR.Electric;
 
 namespace SegPlan.Data
 {

@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Xml;
 using System;
-using SegPlan.Properties;
 
 namespace SegPlan.Data {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using SegPlan.UnitConversion;
 
 namespace SegPlan.Data
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Xml;
 using SegPlan.Data;
-using SegPlan.Properties;
 using SegPlan.Resources;
 using SegPlan.DeviceCatalogEditor;
 
@@ -20,6 +19,7 @@ namespace SegPlan.Document {
         idDeviceTreeChange = 4,
         idSegmentChanged = 8,
         idErrorLogChanged = 16,
+        idVisibleAspect = 32,
         idAll = idProjectName + idProjectParamChange + idDeviceTreeChange + idSegmentChanged + idErrorLogChanged,
     }
 
@@ -613,7 +613,7 @@ namespace SegPlan.Document {
                 // Results are taken over only once the checker has reached Finished or a later
                 // state; elements deleted meanwhile are skipped because no target with that key is
                 // found.
-                if (  this._checker.Status >= clsCheckerManager.enumCheckerManagerState.Finished ) {
+                if (  this._checker.Status >= enumCheckerStatus.csFinished ) {
                     // store Checker results in shadow objects and set to real elements,
                     // update isDirty Flag, Update Log, Update Report
                     // collect infos from all checker elements

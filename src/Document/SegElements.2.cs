@@ -1,6 +1,5 @@
 using System.Windows;
 using SegPlan.Data;
-using SegPlan.ShadowElements;
 
 namespace SegPlan.Document {
     /// <summary>

@@ -270,7 +270,7 @@ namespace SegPlan.Document
                     {
                         templateID = node.Value;
                     }
-                    var xmlNode = clsXmlMainCatalog.Instance().Document;
+                    XmlNode xmlNode = clsXmlMainCatalog.Instance().Document;
                     if (value.Length > 0)
                     {
                         xmlNode = xmlNode.SelectSingleNode(value);
@@ -308,7 +308,7 @@ namespace SegPlan.Document
                     {
                         templateID = node1.Value;
                     }
-                    var xmlNode1 = clsXmlMainCatalog.Instance().Document;
+                    XmlNode xmlNode1 = clsXmlMainCatalog.Instance().Document;
                     if (value.Length > 0)
                     {
                         xmlNode1 = xmlNode1.SelectSingleNode(value);

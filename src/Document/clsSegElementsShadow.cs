@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Threading;
 
 using SegPlan.Data;
-using LORVINOR.Electric;
 
 namespace SegPlan.Document
 {

@@ -2,6 +2,9 @@ using System;
 
 namespace LORVINOR
 {
+    // Raised by CFreqParam whenever its frequency is assigned.
+    public delegate void CFreqChangeDelegate(CFreqParam sender);
+
     /// <summary>
     /// CFreqParam is a singleton class.
     /// </summary>

@@ -1,4 +1,3 @@
-using SegPlan.Diagnostic;
 using System.Drawing;
 
 namespace SegPlan.SegmentEditor

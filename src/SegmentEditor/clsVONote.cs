@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using SegPlan.Utilities;
 using SegPlan.Data;
 
 namespace SegPlan.SegmentEditor

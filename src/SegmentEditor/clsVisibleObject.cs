@@ -9,7 +9,6 @@ using SegPlan.Data;
 using System.Resources;
 using System.Runtime.CompilerServices;
 using SegPlan.SegmentEditor;
-using Xceed.SmartUI.Controls;
 
 namespace SegPlan.SegmentEditor
 {

@@ -7,13 +7,10 @@ using System.Xml;
 using System.ComponentModel;
 using System.Drawing.Printing;
 using BelveRex.Menus;
-using SegPlan.InfoPanel;
 using SegPlan.Data;
 using SegPlan.Printing;
 using SegPlan.Resources;
 using SegPlan.Document;
-using Xceed.SmartUI.Controls.OutlookBar;
-using Xceed.SmartUI.Controls.PropertyGrid;
 using Microsoft.VisualBasic.CompilerServices;
 
 namespace SegPlan.SegmentEditor
@@ -358,36 +355,36 @@ namespace SegPlan.SegmentEditor
 			// With nothing selected, the project description box is what gets edited.
 			clsVisibleObject theObject = _selectedObject == null?(clsVisibleObject)_projectDataObj:(clsVisibleObject) _selectedObject;
 			// The grid is rebuilt only when the edited object changes.
-			if (SegPlan.Global.clsGlobals.PropertyEditor.Tag != theObject)
+			if (clsGlobals.PropertyEditor.Tag != theObject)
 			{
-				SegPlan.Global.clsGlobals.PropertyEditor.Tag = theObject;
-				SegPlan.Global.clsGlobals.PropertyEditor.ClearParameters();
+				clsGlobals.PropertyEditor.Tag = theObject;
+				clsGlobals.PropertyEditor.ClearParameters();
 				if (_selectedObject == null)
 				{
-					SegPlan.Global.clsGlobals.PropertyEditor.AddParameters(_projectDataObj.Parameters);
-					SegPlan.Global.clsGlobals.PropertyEditorHeader.Text = _projectDataObj.Name;
+					clsGlobals.PropertyEditor.AddParameters(_projectDataObj.Parameters);
+					clsGlobals.PropertyEditorHeader.Text = _projectDataObj.Name;
 				}
 				else
 				{
-					SegPlan.Global.clsGlobals.PropertyEditor.AddParameters(_selectedObject.Parameters);
-					SegPlan.Global.clsGlobals.PropertyEditorHeader.Text = _selectedObject.Name;
+					clsGlobals.PropertyEditor.AddParameters(_selectedObject.Parameters);
+					clsGlobals.PropertyEditorHeader.Text = _selectedObject.Name;
 				}
 			}
 			if (bShow)
 			{
-				SegPlan.Global.clsGlobals.MainFrame.ShowPropertyPanel();
+				clsGlobals.MainFrame.ShowPropertyPanel();
 			}
 			else
 			{
-				SegPlan.Global.clsGlobals.MainFrame.SetCopyPasteObject(this);
+				clsGlobals.MainFrame.SetCopyPasteObject(this);
 			}
 		}
 		
 		public void DeactivatePropertyEditor()
 		{
-			SegPlan.Global.clsGlobals.CurrentEditObject = null;
-			SegPlan.Global.clsGlobals.PropertyEditor.ClearParameters();
-			SegPlan.Global.clsGlobals.PropertyEditorHeader.Text = "";
+			clsGlobals.CurrentEditObject = null;
+			clsGlobals.PropertyEditor.ClearParameters();
+			clsGlobals.PropertyEditorHeader.Text = "";
 		}
 		
 		private void DoPrintPreview()
@@ -492,7 +489,7 @@ namespace SegPlan.SegmentEditor
 			_bForceToolTip = true;
 			_bAddNote = false;
 			FireAddNoteFinished();
-			FrmDocument TheDocument = SegPlan.Global.clsGlobals.CurrentEditDocument;
+			FrmDocument TheDocument = clsGlobals.CurrentEditDocument;
 			// The far-off sentinel makes the first DragOver always differ from the last position,
 			// so the new device follows at once.
 			_pointLastDragPos = new Point(- 1000, - 1000);
@@ -505,7 +502,7 @@ namespace SegPlan.SegmentEditor
 			clsDragCmd dropData = (clsDragCmd) (e.Data.GetData(typeof(clsDragCmd)));
 			if (dropData == null)
 				return ;
-			if (dropData.Command != SegPlan.Global.clsGlobals.GetTreeDragIdentifier())
+			if (dropData.Command != clsGlobals.GetTreeDragIdentifier())
 				return ;
 			
 			//Check if already over something
@@ -527,7 +524,7 @@ namespace SegPlan.SegmentEditor
 			}
 			_strDragItemId = dropData.Id;
 			_bDragStarted = true;
-			TreeNode theTreeNode = SegPlan.Global.clsGlobals.TreeViewManager.Tree.SelectedNode;
+			TreeNode theTreeNode = clsGlobals.TreeViewManager.Tree.SelectedNode;
 			if (theTreeNode == null)
 				return ;
 			// Only leaf nodes of the tree create devices.
@@ -585,7 +582,7 @@ namespace SegPlan.SegmentEditor
 		private void ctlSegmentEditor_Enter(object sender, System.EventArgs e)
 		{
 			if (_theDocument != null)
-				SegPlan.Global.clsGlobals.MainFrame.SetCopyPasteObject(this);
+				clsGlobals.MainFrame.SetCopyPasteObject(this);
 		}
 		
 		private static void setTooltipText(clsVisibleObject oVO, bool bForce)
@@ -878,7 +875,7 @@ namespace SegPlan.SegmentEditor
 		}
 		private void ctlSegmentEditor_DoubleClick(object sender, System.EventArgs e)
 		{
-			SegPlan.Global.clsGlobals.MainFrame.ShowPropertyPanel();
+			clsGlobals.MainFrame.ShowPropertyPanel();
 		}
 		private void ctlSegmentEditor_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
@@ -927,11 +924,11 @@ namespace SegPlan.SegmentEditor
 		private void mcEdit_Click(object sender, System.EventArgs e)
 		{
 			this.MouseRightClick = false;
-			SegPlan.Global.clsGlobals.MainFrame.ShowPropertyPanel();
+			clsGlobals.MainFrame.ShowPropertyPanel();
 		}
 		private static void mcViewErrorLog_Click(object sender, System.EventArgs e)
 		{
-			SegPlan.Global.clsGlobals.MainFrame.ShowErrorPanel();
+			clsGlobals.MainFrame.ShowErrorPanel();
 		}
 		
 		private void mcDelete_Click(object sender, System.EventArgs e)
@@ -960,7 +957,7 @@ namespace SegPlan.SegmentEditor
 			try
 			{
 				string link = (_currentVisibleObject as clsVODevice).RootElement.Device.DatasheetLink;
-				SegPlan.Global.clsGlobals.OpenDatasheet(link);
+				clsGlobals.OpenDatasheet(link);
 			}
 			catch (Exception)
 			{
@@ -1386,21 +1383,21 @@ namespace SegPlan.SegmentEditor
 			MenuCommand tmenu;
 			
 			pos = this.PointToScreen(pos);
-			tmenu = new MenuCommand(Strings.cmiEditor_EditElement_text, SegPlan.Global.clsGlobals.ImagesPanel, (int) (Global.clsGlobals.enumImagePanel.impPanelProperties), new System.EventHandler(mcEdit_Click));
+			tmenu = new MenuCommand(Strings.cmiEditor_EditElement_text, clsGlobals.ImagesPanel, (int) (clsGlobals.enumImagePanel.impPanelProperties), new System.EventHandler(mcEdit_Click));
 			tmenu.Enabled = !(_selectedObject == null);
 			mn.MenuCommands.Add(tmenu);
-			tmenu = new MenuCommand(Strings.cmiEditor_ViewErrorLog_text, SegPlan.Global.clsGlobals.ImagesPanel, (int) (Global.clsGlobals.enumImagePanel.impErrorPanel), new System.EventHandler(mcViewErrorLog_Click));
+			tmenu = new MenuCommand(Strings.cmiEditor_ViewErrorLog_text, clsGlobals.ImagesPanel, (int) (clsGlobals.enumImagePanel.impErrorPanel), new System.EventHandler(mcViewErrorLog_Click));
 			mn.MenuCommands.Add(tmenu);
 			mn.MenuCommands.Add(new MenuCommand("-"));
-			tmenu = new MenuCommand(Strings.cmiEditor_DeleteElement_text, SegPlan.Global.clsGlobals.ImagesEdit, (int) (Global.clsGlobals.enumImageEdit.impDelete), new System.EventHandler(mcDelete_Click));
+			tmenu = new MenuCommand(Strings.cmiEditor_DeleteElement_text, clsGlobals.ImagesEdit, (int) (clsGlobals.enumImageEdit.impDelete), new System.EventHandler(mcDelete_Click));
 			tmenu.Enabled = _selectedObject != null?_selectedObject.CanDelete():false;
 			mn.MenuCommands.Add(tmenu);
 			mn.MenuCommands.Add(new MenuCommand("-"));
 			//Print Preview
-			tmenu = new MenuCommand(Strings.cmiEditor_PrintPreview_text, SegPlan.Global.clsGlobals.ImagesFile, (int) (Global.clsGlobals.enumImageFile.impFilePrintPreview), new System.EventHandler(mcPrintPreview_Click));
+			tmenu = new MenuCommand(Strings.cmiEditor_PrintPreview_text, clsGlobals.ImagesFile, (int) (clsGlobals.enumImageFile.impFilePrintPreview), new System.EventHandler(mcPrintPreview_Click));
 			tmenu.Enabled = true;
 			mn.MenuCommands.Add(tmenu);
-			tmenu = new MenuCommand(Strings.cmiEditor_Print_text, SegPlan.Global.clsGlobals.ImagesFile, (int) (Global.clsGlobals.enumImageFile.impFilePrint), new System.EventHandler(mcPrint_Click));
+			tmenu = new MenuCommand(Strings.cmiEditor_Print_text, clsGlobals.ImagesFile, (int) (clsGlobals.enumImageFile.impFilePrint), new System.EventHandler(mcPrint_Click));
 			tmenu.Enabled = true;
 			mn.MenuCommands.Add(tmenu);
 			if (this._currentVisibleObject is clsVODevice)
@@ -1410,13 +1407,13 @@ namespace SegPlan.SegmentEditor
 				if (tmpVODev.RootElement.Device.DatasheetLink.Length > 0)
 				{
 					mn.MenuCommands.Add(new MenuCommand("-"));
-					tmenu = new MenuCommand(Strings.cmiEditor_DatasheetLink_text, SegPlan.Global.clsGlobals.ImagesHelp, (int) (Global.clsGlobals.enumImageHelp.impHelpDatasheetLink), new System.EventHandler(mcDatasheet_Click));
+					tmenu = new MenuCommand(Strings.cmiEditor_DatasheetLink_text, clsGlobals.ImagesHelp, (int) (clsGlobals.enumImageHelp.impHelpDatasheetLink), new System.EventHandler(mcDatasheet_Click));
 					mn.MenuCommands.Add(tmenu);
 				}
 			}
 			mn.MenuCommands.Add(new MenuCommand("-"));
 			//Help
-			tmenu = new MenuCommand(Strings.cmiEditor_Help_text, SegPlan.Global.clsGlobals.ImagesHelp, (int) (Global.clsGlobals.enumImageHelp.impHelpIndex), new System.EventHandler(mcHelp_Click));
+			tmenu = new MenuCommand(Strings.cmiEditor_Help_text, clsGlobals.ImagesHelp, (int) (clsGlobals.enumImageHelp.impHelpIndex), new System.EventHandler(mcHelp_Click));
 			mn.MenuCommands.Add(tmenu);
 			mn.TrackPopup(pos);
 		}
