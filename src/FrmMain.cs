@@ -1741,7 +1741,7 @@ namespace SegPlan
 						return true;
 					}
 
-					if (doFileSave())
+					if (doFileSave(docView))
 					{
 						return true;
 					}
@@ -2196,14 +2196,14 @@ namespace SegPlan
 				if (_recentDocs[i].Length > 0)
 				{
 					string strTemp = _recentDocs[i];
-					// Shortens long paths around the last backslash so the menu text stays near
+					// Shortens long paths around the last separator so the menu text stays near
 					// c_RecentMenuLength. For an 80-char path with its last '\' at index 50: iLen
 					// = 60-3-80+50 = 27, giving 27 chars + "..." + 30 chars = 60.
 					if (strTemp.Length > c_RecentMenuLength)
 					{
 						int iLen, iPos;
 
-						iPos = strTemp.LastIndexOf ('\\');
+						iPos = strTemp.LastIndexOf (Path.DirectorySeparatorChar);
 						iLen = c_RecentMenuLength - 3 - strTemp.Length + iPos;
 						// When the file name alone nearly fills the width, iLen becomes small or
 						// negative. At least c_RecentMenuEndLength characters of the path start

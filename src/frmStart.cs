@@ -543,9 +543,8 @@ namespace SegPlan
 						// shorten the display string if it's too long
 						if (recentFile.Length + 3 > 50)
 						{
-							// A path with no backslash gives -1, and the tail is then the whole
-							// string.
-							int i = recentFile.LastIndexOf('\\');
+							// The tail starts at the last directory separator.
+							int i = recentFile.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
 							// Keeps the prefix, "..." and the file-name tail at 50 characters. For
 							// a 60-character path with its last backslash at index 40: 50 - 3 - 20
 							// = 27, so 27 + 3 + 20 = 50.

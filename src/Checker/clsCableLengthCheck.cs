@@ -355,7 +355,7 @@ namespace SegPlan.Checker
                                 if (walk.Device.Type == enumDeviceType.dtFieldBusBarrier)
                                 {
                                     // kein Barriere auf geschützter Spur
-                                    clsXmlErrorDesc error1 = clsGlobals.ErrorDescs["errFBBAtProtSpur"];
+                                    clsXmlErrorDesc error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errFBBAtProtSpur"]);
                                     error1.Description.Text = _checkerPrefix + error1.Description.Text;
                                     walk.Device.Errors.Add(error1);
                                     _result = false;
@@ -363,7 +363,7 @@ namespace SegPlan.Checker
                                 if (walk.Device.Type == enumDeviceType.dtJunctionBox)
                                 {
                                     // //  ProfiDart-Spur darf nur eimal isoliert werden
-                                    clsXmlErrorDesc error1 = clsGlobals.ErrorDescs["errSegProtAtProtSpur"];
+                                    clsXmlErrorDesc error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errSegProtAtProtSpur"]);
                                     error1.Description.Text = _checkerPrefix + error1.Description.Text;
                                     walk.Device.Errors.Add(error1);
                                     _result = false;
@@ -391,11 +391,11 @@ namespace SegPlan.Checker
                         }
                         foreach (clsStdDevice jb in _jbs)
                         {
-                            clsXmlErrorDesc error1 = clsGlobals.ErrorDescs["errJBAtProtSpur"];
+                            clsXmlErrorDesc error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errJBAtProtSpur"]);
                             if (jb.IsDartDevice())
                             {
                                 //  ProfiDart-Spur darf nur eimal isoliert werden
-                                error1 = clsGlobals.ErrorDescs["errSegProtAtProtSpur"];
+                                error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errSegProtAtProtSpur"]);
                             }
                             error1.Description.Text = _checkerPrefix + error1.Description.Text;
                             jb.Errors.Add(error1);
@@ -420,7 +420,7 @@ namespace SegPlan.Checker
                     }
                     if (panicArray.Count > 1)
                     {
-                        clsXmlErrorDesc error1 = clsGlobals.ErrorDescs["errNestedTrunkBranch"];
+                        clsXmlErrorDesc error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errNestedTrunkBranch"]);
                         error1.Description.Text = _checkerPrefix + error1.Description.Text;
                         foreach (clsStdDevice dev in panicArray)
                         {

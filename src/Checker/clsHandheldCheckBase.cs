@@ -112,8 +112,8 @@ namespace SegPlan.Checker
 
             // This walks every object from _root on each recursive call, so one device can get the
             // same error once per visited node.
-            _root.IterateThroughAllSubObjects(checkCurrentAndVoltageLimits, null);
             res = CalculatePowerDist(SCObj);
+            _root.IterateThroughAllSubObjects(checkCurrentAndVoltageLimits, null);
             if (res > _chkResult)
                 _chkResult = res;
 

@@ -90,6 +90,7 @@ namespace SegPlan.Checker
                         RootData.InputVoltageIs = ((SegPlan.Data.clsDevPowerSupply)_powerSup.Device).MinOuputVoltageValue;
 
                         //Проверять устройства:
+                        newDeltaCurrent = 0;
                         doCalculatePowerDistIs(_powerSup, ref newDeltaCurrent);
 
                         if (newDeltaCurrent >= prevDeltaCurrent) break;

@@ -109,7 +109,7 @@ namespace SegPlan.Checker
         #region Funktions
 
         /// <summary>
-        /// Converts text to ASCII and writes a byte above 'z' as \' followed by its decimal value.
+        /// Converts text to ASCII and writes a byte above 'z' as \' followed by its two hex digits.
         /// Control bytes are dropped, except CR, which becomes \line. Returns empty for null.
         /// </summary>
         public static string RtfFilter(string inText)
@@ -129,7 +129,7 @@ namespace SegPlan.Checker
                 byte zeichen = ascii_text[idx];
                 if (zeichen > (byte)'z')
                 {
-                    result += "\\'" + zeichen;
+                    result += "\\'" + zeichen.ToString("x2");
                 }
                 else if (zeichen > (byte)25)
                     result += inText[idx];

@@ -34,7 +34,7 @@ namespace SegPlan.Checker
         /// </summary>
         private void doSetError(clsCheckObj obj, string errorKey, params object[] formatParameters)
         {
-            clsXmlErrorDesc error = clsGlobals.ErrorDescs[errorKey];
+            clsXmlErrorDesc error = new clsXmlErrorDesc(clsGlobals.ErrorDescs[errorKey]);
             if (formatParameters.Length > 0)
             {
                 error.Description.Text = string.Format(error.Description.Text, formatParameters);

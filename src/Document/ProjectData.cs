@@ -669,9 +669,9 @@ namespace SegPlan.Document {
 
         private void doSetNewFileName(string fname) {
             _strProjectFile = fname;
-            // Only the backslash counts as separator; "C:\p\a.seg" gives the project name "a.seg",
-            // and a name without a backslash is kept whole.
-            int nameStart = fname.LastIndexOf('\\');
+            // The project name is the part after the last directory separator; a name without one
+            // is kept whole.
+            int nameStart = fname.LastIndexOf(Path.DirectorySeparatorChar);
             _strProjectName = nameStart >= 0 ? fname.Substring(nameStart + 1) : fname;
         }
 
