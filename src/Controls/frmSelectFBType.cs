@@ -15,6 +15,7 @@ namespace CustomControls
 		private readonly TreeView _tree = new TreeView();
 		private readonly Button _btnOK = new Button();
 		private readonly Button _btnCancel = new Button();
+		private XmlNode _selectedTag;
 
 		public frmSelectFBType()
 		{
@@ -37,7 +38,12 @@ namespace CustomControls
 					_tree.Nodes.Add(node);
 				_tree.ExpandAll();
 			}
-			_tree.AfterSelect += delegate { _btnOK.Enabled = SelectedTag != null; };
+			// The selection is kept apart from the tree, which may drop it once the dialog closes.
+			_tree.AfterSelect += delegate(object sender, TreeViewEventArgs e)
+			{
+				_selectedTag = e.Node.Parent != null ? e.Node.Tag as XmlNode : null;
+				_btnOK.Enabled = _selectedTag != null;
+			};
 			_tree.DoubleClick += delegate { if (SelectedTag != null) { DialogResult = DialogResult.OK; } };
 
 			_btnOK.Text = "OK";
@@ -59,11 +65,7 @@ namespace CustomControls
 		/// </summary>
 		public XmlNode SelectedTag
 		{
-			get
-			{
-				TreeNode node = _tree.SelectedNode;
-				return (node != null && node.Parent != null) ? node.Tag as XmlNode : null;
-			}
+			get { return _selectedTag; }
 		}
 	}
 }
