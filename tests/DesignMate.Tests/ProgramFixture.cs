@@ -72,6 +72,47 @@ namespace SegPlan.Tests
 		}
 
 		/// <summary>
+		/// File > New: picks the segment type (0 safe area, 1 hazardous area) in the dialog that
+		/// a new project opens, and returns the new document window.
+		/// </summary>
+		public Document.FrmDocument NewDocument(int segmentType = 0)
+		{
+			int before = Ui(() => Main.MdiChildren.Length);
+			ClickMenu(false, "File", "New");
+			CustomControls.frmSelectFBType dialog = WaitForForm<CustomControls.frmSelectFBType>();
+			Ui(() =>
+			{
+				TreeView tree = dialog.Controls.OfType<TreeView>().First();
+				tree.SelectedNode = tree.Nodes[0].Nodes[segmentType];
+				dialog.DialogResult = DialogResult.OK;
+			});
+			for (int i = 0; i < 100 && Ui(() => Main.MdiChildren.Length) == before; i++)
+				Thread.Sleep(100);
+			return Ui(() => (Document.FrmDocument)Main.ActiveMdiChild);
+		}
+
+		/// <summary>
+		/// Closes a document, answering a save question with No.
+		/// </summary>
+		public void CloseWithoutSaving(Document.FrmDocument document)
+		{
+			bool dirty = Ui(() => document.ProjectData.IsDirty);
+			UiAsync(() => document.Close());
+			if (dirty)
+				ClickButton(WaitForForm<frmSaveList>(), "_No");
+			for (int i = 0; i < 100 && Ui(() => !document.IsDisposed); i++)
+				Thread.Sleep(100);
+		}
+
+		/// <summary>
+		/// Clicks the button of an open form by its name.
+		/// </summary>
+		public void ClickButton(Form form, string name)
+		{
+			UiAsync(() => ((Button)form.Controls.Find(name, true)[0]).PerformClick());
+		}
+
+		/// <summary>
 		/// Waits until a form of type T is open (a modal dialog, say) and returns it.
 		/// </summary>
 		public T WaitForForm<T>(int seconds = 60) where T : Form
@@ -84,8 +125,6 @@ namespace SegPlan.Tests
 					if (form != null)
 						return form;
 				}
-				if (i == 50) foreach (Form f in Application.OpenForms) foreach (Control c in f.Controls) Console.WriteLine("CTL " + c.Text);
-				if (i % 50 == 0) Console.WriteLine(Application.ExecutablePath + "wait " + (Main != null) + " " + (Main != null && Main.IsHandleCreated) + " " + string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name)));
 				Thread.Sleep(100);
 			}
 			throw new TimeoutException(typeof(T).Name + " did not open");
