@@ -2003,6 +2003,9 @@ namespace SegPlan
 				dlg.StartPosition = FormStartPosition.Manual;
 				dlg.Bounds = this.Bounds;
 
+				// Mono's preview leaves its preview controller on the document, which would keep
+				// a later File > Print from reaching the printer.
+				PrintController printController = dlg.Document.PrintController;
 				try
 				{
 					dlg.ShowDialog(this);
@@ -2010,6 +2013,7 @@ namespace SegPlan
 				catch (Exception)
 				{
 				}
+				dlg.Document.PrintController = printController;
 			}
 			else
 			{

@@ -90,7 +90,19 @@ namespace SegPlan.Printing
                 return;
             }
 			
-			Graphics	g = this.PrinterSettings.CreateMeasurementGraphics();
+			Graphics	g;
+			try
+			{
+				g = this.PrinterSettings.CreateMeasurementGraphics();
+			}
+			catch (NotImplementedException)
+			{
+				// Mono has no measurement graphics: a bitmap at 100 dpi measures in the printer
+				// page's hundredths of an inch.
+				Bitmap measureBitmap = new Bitmap(1, 1);
+				measureBitmap.SetResolution(100, 100);
+				g = Graphics.FromImage(measureBitmap);
+			}
 
 			Rectangle	pageBounds;
 			Rectangle	printableBounds;
@@ -127,9 +139,9 @@ namespace SegPlan.Printing
 			_checkPrint = 0;
 			int	pageCount = 0;
 			// The drawing is rendered into a throwaway bitmap only to learn how far down it
-			// reaches.
+			// reaches, into the same area as doPrintFirstPage draws it.
 			Graphics graph = Graphics.FromImage(new Bitmap(10,10));
-            Rectangle renderedBounds = _segmentEditorContent.DrawForPrint(graph, new Point(-PB.Bounds.X, -PB.Bounds.Y), pageBounds, true);
+            Rectangle renderedBounds = _segmentEditorContent.DrawForPrint(graph, new Point(-PB.Bounds.X, -PB.Bounds.Y), new Rectangle(0, 20, PB.Bounds.Width, PB.Bounds.Height), true);
             graph.Dispose();
             // At least one page is always counted, even for empty text.
             do
@@ -389,8 +401,9 @@ namespace SegPlan.Printing
             // check if the end of document is reached or if there are more pages
             if (PrinterSettings.ToPage != PrinterSettings.MaximumPage)
             {
-                // A range that ends before the last page stops on the page count.
-                e.HasMorePages = (_pageCount < PrinterSettings.ToPage);
+                // A range that ends before the last page stops after ToPage; _pageCount already
+                // names the next page.
+                e.HasMorePages = (_pageCount <= PrinterSettings.ToPage);
             }//if
             else
             {
