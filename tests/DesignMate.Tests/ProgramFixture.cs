@@ -59,7 +59,7 @@ namespace SegPlan.Tests
 				ToolStripMenuItem item = null;
 				foreach (string text in path)
 				{
-					item = items.OfType<ToolStripMenuItem>().First(i => i.Text.Replace("&", "") == text);
+					item = items.OfType<ToolStripMenuItem>().First(i => i.Text?.Replace("&", "") == text);
 					item.ShowDropDown();
 					items = item.DropDownItems;
 				}
