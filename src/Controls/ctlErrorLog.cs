@@ -249,7 +249,9 @@ namespace SegPlan.Controls
 		{
 			// Kept so mouse and selection handlers can read rows by the grid's row index.
 			_currentDataSet = NewSet;
-			_dataGrid.SetDataBinding(NewSet, _mainTable.MappingName);
+			// Mono's DataGrid ends the current edit on its list manager when it loses the focus,
+			// which fails without a data source: an unbound log shows an empty table instead.
+			_dataGrid.SetDataBinding(NewSet ?? GetStdDataSet(), _mainTable.MappingName);
 		}
 		public void InitializeDefault()
 		{
