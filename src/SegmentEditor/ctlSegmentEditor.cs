@@ -404,6 +404,12 @@ namespace SegPlan.SegmentEditor
 		
 		private void DoPrint()
 		{
+			// Mono's print dialog opens without a printer too, and printing then throws.
+			if (PrinterSettings.InstalledPrinters.Count == 0)
+			{
+				MessageBox.Show(Strings.DeviceEditor_MsgBox_NoPrinterInstalled, clsGlobals.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return ;
+			}
 			PrintDialog PrDi = new PrintDialog();
 			clsPrintGraphDoc pd = new clsPrintGraphDoc();
 			pd.ExternalDrawing = this;
