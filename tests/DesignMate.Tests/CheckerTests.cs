@@ -49,7 +49,7 @@ namespace SegPlan.Tests
 				// RtfFilter writes the brace as \'7b, which the report shows as a brace again.
 				Assert.Contains("FT{1} - Transmitter", report);
 
-				ClickMenu("File", "Export", "Export report view");
+				_program.ClickMenu(false, "File", "Export", "Export report view");
 				Form dialog = null;
 				for (int i = 0; i < 100 && dialog == null; i++, Thread.Sleep(100))
 					dialog = _program.Ui(() => Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Visible && f.Text == "Save As"));
@@ -363,26 +363,6 @@ namespace SegPlan.Tests
 		private string ReportText(FrmDocument doc)
 		{
 			return _program.Ui(() => doc.ReportView.Controls.OfType<RichTextBox>().Single().Text);
-		}
-
-		/// <summary>
-		/// Clicks a menu item; skips the text-less items Mono puts into the menu bar for a
-		/// maximized document window.
-		/// </summary>
-		private void ClickMenu(params string[] path)
-		{
-			_program.UiAsync(() =>
-			{
-				ToolStripItemCollection items = _program.Main.MainMenuStrip.Items;
-				ToolStripMenuItem item = null;
-				foreach (string text in path)
-				{
-					item = items.OfType<ToolStripMenuItem>().First(i => i.Text?.Replace("&", "") == text);
-					item.ShowDropDown();
-					items = item.DropDownItems;
-				}
-				item.PerformClick();
-			});
 		}
 
 		private static IEnumerable<Control> All(Control parent)
