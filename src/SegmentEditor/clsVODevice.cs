@@ -552,7 +552,7 @@ namespace SegPlan.SegmentEditor
             {
                 _bHitTest = oldHitObject.SetNoHit();
             }
-            _bMouseOnBitmap = _bHitTest && _deviceRect.Contains(MousePT);
+            _bMouseOnBitmap = _bHitTest && _rectBitmap.Contains(MousePT);
             if (bOldHitTest != _bHitTest)
             {
                 fireVisibleObjectChange(false);

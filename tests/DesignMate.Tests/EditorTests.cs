@@ -1,0 +1,266 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using SegPlan.Document;
+using SegPlan.SegmentEditor;
+using Xunit;
+
+namespace SegPlan.Tests
+{
+	[Collection("Program")]
+	public class EditorTests
+	{
+		private readonly ProgramFixture _program;
+
+		public EditorTests(ProgramFixture program)
+		{
+			_program = program;
+		}
+
+		[Fact]
+		public void ANewProjectOpensWithEditorReportDescriptionBoxAndProjectParameters()
+		{
+			FrmDocument doc = _program.NewDocument(1);
+			try
+			{
+				Assert.Equal("FOUNDATION fieldbus H1: Hazardous area", _program.Ui(() => doc.ProjectData.SegmentType.StrValue));
+				Assert.True(_program.Ui(() => doc.EditorView.Visible && doc.ReportView != null));
+				Assert.IsType<clsVODescriptionBox>(Objects(doc)[0]);
+				Assert.Contains("Segment type", PanelLabels());
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
+		[Fact]
+		public void DevicesArePlacedByDoubleClickAndEnterInTheTreeEachWithItsCable()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				TreeNode supply = Node("Power supplies", "Power supply");
+				_program.Ui(() =>
+				{
+					TreeView tree = supply.TreeView;
+					supply.EnsureVisible();
+					Rectangle r = supply.Bounds;
+					Raise(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + 5, 0));
+					tree.SelectedNode = supply;
+					Raise(tree, "OnDoubleClick", EventArgs.Empty);
+				});
+				Assert.Single((IDictionary)doc.ProjectData.Segment);
+				PlaceByEnter("Junction boxes", "Junction box");
+				Assert.Equal(new[] { "T001", "T002" }, _program.Ui(() => ((IDictionary)doc.ProjectData.Segment).Keys.Cast<string>().OrderBy(k => k).ToArray()));
+				Assert.NotNull(Object(doc, "(T001)"));
+				Assert.NotNull(Object(doc, "(T002)"));
+				Assert.Equal("T002", _program.Ui(() => Selected(doc).Key));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
+		[Fact]
+		public void ADeviceDraggedFromTheTreeNearAFreeConnectorIsConnectedAndALeftDragIsTakenBack()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Power supplies", "Power supply");
+				Point output = _program.Ui(() => ((clsVODevice)Object(doc, "T001")).ConnOut.Position);
+				// The junction box's input lies 23 left of the point it is carried by.
+				DragFromTree(doc, "Junction boxes", "Junction box", true, new Point(300, 250), new Point(output.X + 43, output.Y + 20));
+				Assert.Equal("T002", _program.Ui(() => doc.ProjectData.Segment["T001"].OutputKey));
+				Assert.Equal("T001", _program.Ui(() => doc.ProjectData.Segment["T002"].InputKey));
+				Assert.NotNull(Object(doc, "(T002)"));
+
+				DragFromTree(doc, "Field devices", "Transmitter", false, new Point(300, 250));
+				Assert.Equal(2, _program.Ui(() => doc.ProjectData.Segment.Count));
+				Assert.Null(Object(doc, "(T003)"));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
+		[Fact]
+		public void MovingADeviceReconnectsItWhileShiftKeepsItsLinksAndCtrlTakesTheChain()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Power supplies", "Power supply");
+				PlaceByEnter("Junction boxes", "Junction box");
+				clsVODevice supply = (clsVODevice)Object(doc, "T001");
+				clsVODevice box = (clsVODevice)Object(doc, "T002");
+				MoveDevice(doc, supply, new Point(150, 200), Keys.None);
+				Point output = _program.Ui(() => supply.ConnOut.Position);
+				MoveDevice(doc, box, new Point(output.X + 40, output.Y), Keys.None);
+				Assert.Equal("T002", _program.Ui(() => doc.ProjectData.Segment["T001"].OutputKey));
+
+				Point boxAt = _program.Ui(() => box.Position);
+				MoveDevice(doc, supply, new Point(180, 230), Keys.Control);
+				Point supplyAt = _program.Ui(() => supply.Position);
+				Assert.Equal(new Point(boxAt.X + 30, boxAt.Y + 30), _program.Ui(() => box.Position));
+
+				MoveDevice(doc, box, new Point(380, 320), Keys.Shift);
+				Assert.Equal("T002", _program.Ui(() => doc.ProjectData.Segment["T001"].OutputKey));
+				Assert.Equal(supplyAt, _program.Ui(() => supply.Position));
+
+				MoveDevice(doc, box, new Point(380, 100), Keys.None);
+				Assert.Equal("", _program.Ui(() => doc.ProjectData.Segment["T001"].OutputKey));
+				Assert.Equal("", _program.Ui(() => doc.ProjectData.Segment["T002"].InputKey));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
+		[Fact]
+		public void ADeviceIsCarriedByItsBitmapOnlyNotByItsLabel()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Field devices", "Transmitter");
+				clsVODevice device = (clsVODevice)Object(doc, "T001");
+				MoveDevice(doc, device, new Point(150, 200), Keys.None);
+				Point at = _program.Ui(() => device.Position);
+				// The tag is written 30 right of the bitmap's left edge, beside the 26 wide bitmap.
+				Point label = new Point(at.X + 36, at.Y + 5);
+				Mouse(doc, "Move", label, MouseButtons.None);
+				Mouse(doc, "Down", label);
+				Mouse(doc, "Move", new Point(label.X + 60, label.Y + 40));
+				Mouse(doc, "Up", new Point(label.X + 60, label.Y + 40));
+				Assert.Equal(new Point(137, 187), at);
+				Assert.Equal(at, _program.Ui(() => device.Position));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
+		#region helpers
+
+		private static void Raise(Control control, string method, EventArgs e)
+		{
+			typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null)
+				.Invoke(control, new object[] { e });
+		}
+
+		private static object Field(object target, string name)
+		{
+			return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+		}
+
+		private clsVisibleObject[] Objects(FrmDocument doc)
+		{
+			return _program.Ui(() => ((IEnumerable)Field(doc.EditorView.SegmentEditor, "_visibleObjects")).Cast<clsVisibleObject>().ToArray());
+		}
+
+		private clsVisibleObject Object(FrmDocument doc, string key)
+		{
+			return Objects(doc).FirstOrDefault(o => o.Key == key);
+		}
+
+		private static clsVisibleObject Selected(FrmDocument doc)
+		{
+			return (clsVisibleObject)Field(doc.EditorView.SegmentEditor, "_selectedObject");
+		}
+
+		private string[] PanelLabels()
+		{
+			return _program.Ui(() => clsGlobals.PropertyEditor.Controls.Cast<Control>()
+				.SelectMany(c => c.Controls.OfType<Label>()).Select(l => l.Text).ToArray());
+		}
+
+		private TreeNode Node(string group, string device)
+		{
+			return _program.Ui(() => clsGlobals.TreeViewManager.Tree.Nodes.Cast<TreeNode>().First(n => n.Text == group)
+				.Nodes.Cast<TreeNode>().First(n => n.Text.StartsWith(device)));
+		}
+
+		private void PlaceByEnter(string group, string device)
+		{
+			TreeNode node = Node(group, device);
+			_program.Ui(() =>
+			{
+				node.TreeView.SelectedNode = node;
+				Raise(node.TreeView, "OnKeyDown", new KeyEventArgs(Keys.Return));
+			});
+		}
+
+		private void Mouse(FrmDocument doc, string what, Point draw, MouseButtons button = MouseButtons.Left)
+		{
+			_program.Ui(() =>
+			{
+				ctlSegmentEditor editor = doc.EditorView.SegmentEditor;
+				Point client = new Point(draw.X + editor.AutoScrollPosition.X, draw.Y + editor.AutoScrollPosition.Y);
+				Cursor.Position = editor.PointToScreen(client);
+				Raise(editor, "OnMouse" + what, new MouseEventArgs(button, 1, client.X, client.Y, 0));
+			});
+		}
+
+		private void Key(Control control, bool down, Keys key)
+		{
+			_program.Ui(() => Raise(control, down ? "OnKeyDown" : "OnKeyUp", new KeyEventArgs(key)));
+		}
+
+		/// <summary>
+		/// Carries a device by the centre of its bitmap to the given point, holding the modifier.
+		/// </summary>
+		private void MoveDevice(FrmDocument doc, clsVODevice device, Point to, Keys modifier)
+		{
+			ctlSegmentEditor editor = doc.EditorView.SegmentEditor;
+			Point from = _program.Ui(() => device.Position);
+			from.Offset(13, 13);
+			Mouse(doc, "Move", from, MouseButtons.None);
+			Mouse(doc, "Down", from);
+			if (modifier != Keys.None)
+				Key(editor, true, modifier | (modifier == Keys.Control ? Keys.ControlKey : Keys.ShiftKey));
+			for (int i = 1; i <= 4; i++)
+				Mouse(doc, "Move", new Point(from.X + (to.X - from.X) * i / 4, from.Y + (to.Y - from.Y) * i / 4));
+			Mouse(doc, "Up", to);
+			if (modifier != Keys.None)
+				Key(editor, false, modifier == Keys.Control ? Keys.ControlKey : Keys.ShiftKey);
+		}
+
+		/// <summary>
+		/// Drags a device from the tree over the editor along the path and drops it at the last
+		/// point, or leaves the editor again.
+		/// </summary>
+		private void DragFromTree(FrmDocument doc, string group, string device, bool drop, params Point[] path)
+		{
+			TreeNode node = Node(group, device);
+			_program.Ui(() =>
+			{
+				ctlSegmentEditor editor = doc.EditorView.SegmentEditor;
+				node.TreeView.SelectedNode = node;
+				DataObject data = new DataObject(new clsDragCmd { Command = clsGlobals.GetTreeDragIdentifier(), Id = Guid.NewGuid().ToString() });
+				Func<Point, DragEventArgs> at = p =>
+				{
+					Point s = editor.PointToScreen(p);
+					return new DragEventArgs(data, 1, s.X, s.Y, DragDropEffects.Copy, DragDropEffects.Copy);
+				};
+				Raise(editor, "OnDragEnter", at(path[0]));
+				foreach (Point p in path)
+					Raise(editor, "OnDragOver", at(p));
+				if (drop)
+					Raise(editor, "OnDragDrop", at(path[path.Length - 1]));
+				else
+					Raise(editor, "OnDragLeave", EventArgs.Empty);
+			});
+		}
+
+		#endregion
+	}
+}
