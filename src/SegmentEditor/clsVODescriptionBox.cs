@@ -359,6 +359,7 @@ namespace SegPlan.SegmentEditor
         public override void MouseUp(Point mousePt, Keys modifiers)
         {
             _isMoving = false;
+            _isSizing = false;
         }
 
         /** give visible object a chance to draw it's stuff on the drawingWindow !

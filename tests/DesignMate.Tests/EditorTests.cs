@@ -149,7 +149,48 @@ namespace SegPlan.Tests
 			}
 		}
 
+		[Fact]
+		public void TheDescriptionBoxIsMovedAndResizedAndAfterwardsLetsADeviceOnItBeTaken()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Field devices", "Transmitter");
+				clsVisibleObject box = Objects(doc)[0];
+				clsVODevice device = (clsVODevice)Object(doc, "T001");
+				Mouse(doc, "Move", new Point(5, 5), MouseButtons.None);
+				Mouse(doc, "Down", new Point(5, 5));
+				Mouse(doc, "Move", new Point(25, 15));
+				Mouse(doc, "Up", new Point(25, 15));
+				Rectangle before = _program.Ui(() => box.DrawingRect);
+				Assert.Equal(new Point(20, 10), before.Location);
+				Assert.True(before.Contains(_program.Ui(() => device.DrawingRect)));
+
+				Point corner = new Point(before.Right - 4, before.Bottom - 4);
+				Mouse(doc, "Move", corner, MouseButtons.None);
+				Mouse(doc, "Down", corner);
+				Mouse(doc, "Move", new Point(corner.X + 20, corner.Y + 20));
+				Mouse(doc, "Up", new Point(corner.X + 20, corner.Y + 20));
+				Rectangle resized = _program.Ui(() => box.DrawingRect);
+				Assert.Equal(before.Location, resized.Location);
+				Assert.True(resized.Width > before.Width && resized.Height > before.Height);
+
+				// From the box onto the device lying on it: the device takes the mouse.
+				Point at = _program.Ui(() => device.Position);
+				Mouse(doc, "Move", new Point(25, resized.Bottom - 5), MouseButtons.None);
+				MoveDevice(doc, device, new Point(at.X + 13, at.Y + 60), Keys.Shift);
+				Assert.Equal(new Point(at.X, at.Y + 47), _program.Ui(() => device.Position));
+				Assert.Equal(before.Location, _program.Ui(() => box.Position));
+
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
 		#region helpers
+
 
 		private static void Raise(Control control, string method, EventArgs e)
 		{
@@ -249,6 +290,7 @@ namespace SegPlan.Tests
 				Func<Point, DragEventArgs> at = p =>
 				{
 					Point s = editor.PointToScreen(p);
+					Cursor.Position = s;
 					return new DragEventArgs(data, 1, s.X, s.Y, DragDropEffects.Copy, DragDropEffects.Copy);
 				};
 				Raise(editor, "OnDragEnter", at(path[0]));
