@@ -1155,7 +1155,7 @@ namespace SegPlan.SegmentEditor
 					// drag is ended as if the button had been released.
 					if (! rcControl.Contains(this.PointToClient(Control.MousePosition)))
 					{
-						doMouseUp(Control.MousePosition);
+						doMouseUp(this.PointToClient(Control.MousePosition));
 					}
 				}
 			}
@@ -1572,7 +1572,7 @@ namespace SegPlan.SegmentEditor
 				if (_iMovingDirection != ctlSegmentEditor.enumMoveDirection.mdNoMove)
 				{
 					doCalculateBound(true, false, false);
-					Point tPoint = ViewPoint2Draw(Control.MousePosition);
+					Point tPoint = ViewPoint2Draw(this.PointToClient(Control.MousePosition));
 					if (_iMovingDirection == ctlSegmentEditor.enumMoveDirection.mdMoveRight || _iMovingDirection == ctlSegmentEditor.enumMoveDirection.mdMoveDownRight || _iMovingDirection == ctlSegmentEditor.enumMoveDirection.mdMoveUpRight)
 					{
 						// The step shrinks with the square of the zoom and is truncated: scale 1

@@ -189,6 +189,57 @@ namespace SegPlan.Tests
 			}
 		}
 
+		[Fact]
+		public void AtTheEditorsEdgeTheMouseIsTakenInClientCoordinates()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Junction boxes", "Junction box");
+				PlaceByEnter("Field devices", "Transmitter");
+				clsVODevice box = (clsVODevice)Object(doc, "T001");
+				clsVODevice device = (clsVODevice)Object(doc, "T002");
+				ctlSegmentEditor editor = doc.EditorView.SegmentEditor;
+				MoveDevice(doc, box, new Point(100, 200), Keys.None);
+				Point spur = _program.Ui(() => box.ConnSpurs[0].Position);
+				MoveDevice(doc, device, new Point(spur.X + 40, spur.Y + 20), Keys.None);
+				Assert.Equal("T001", _program.Ui(() => doc.ProjectData.Segment["T002"].InputKey));
+
+				// Carried with Shift so that its tag passes the view's right edge, then pressed again:
+				// the auto-scroll tick carries it on, but the mouse stays in its starting area, so it
+				// is not rewired, and it goes back there when released.
+				Point start = Point.Empty;
+				_program.Ui(() =>
+				{
+					Point at = new Point(editor.ClientSize.Width + 19 - device.DrawingRect.Width, 200);
+					MoveDevice(doc, device, at, Keys.Shift);
+					start = device.Position;
+					Mouse(doc, "Move", at, MouseButtons.None);
+					at.Offset(4, 0);
+					Mouse(doc, "Down", at);
+					Mouse(doc, "Move", at);
+					typeof(Timer).GetMethod("OnTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Field(editor, "tmrMoving"), new object[] { EventArgs.Empty });
+					Mouse(doc, "Up", at);
+				});
+				Assert.Equal(start, _program.Ui(() => device.Position));
+				Assert.Equal("T001", _program.Ui(() => doc.ProjectData.Segment["T002"].InputKey));
+
+				// Carried out over the left edge, it stays where it was last carried to, even where
+				// the mouse's screen position lies in its starting area.
+				Point screen = _program.Ui(() => editor.PointToScreen(new Point(-3, 100)));
+				MoveDevice(doc, device, screen, Keys.Shift);
+				Mouse(doc, "Down", screen);
+				Mouse(doc, "Move", new Point(100, 100));
+				Mouse(doc, "Move", new Point(-3, 100));
+				Mouse(doc, "Up", new Point(-3, 100));
+				Assert.Equal(new Point(87, 87), _program.Ui(() => device.Position));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
 		#region helpers
 
 
