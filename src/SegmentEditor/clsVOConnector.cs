@@ -623,14 +623,14 @@ namespace SegPlan.SegmentEditor
 				switch (_txtAdjustment.HorizAdjust)
 				{
 				case enumTextAdjustments.taMiddle:
-					_textRect.X = _txtAdjustment.Position.X + _related.OwnerDevice.Position.X - (_textRect.Width/2);
+					_textRect.X = _txtAdjustment.Position.X + _related.Position.X - (_textRect.Width/2);
 					break;
 				case enumTextAdjustments.taBottom:
-					_textRect.X = _txtAdjustment.Position.X + _related.OwnerDevice.Position.X - (_textRect.Width);
+					_textRect.X = _txtAdjustment.Position.X + _related.Position.X - (_textRect.Width);
 					break;
 				case enumTextAdjustments.taTop:
 				default:
-					_textRect.X = _txtAdjustment.Position.X + _related.OwnerDevice.Position.X;
+					_textRect.X = _txtAdjustment.Position.X + _related.Position.X;
 					break;
 				}
 

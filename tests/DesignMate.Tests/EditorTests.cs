@@ -240,6 +240,37 @@ namespace SegPlan.Tests
 			}
 		}
 
+		[Fact]
+		public void ACableLabelIsMovedWithTheMouse()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Power supplies", "Power supply");
+				PlaceByEnter("Junction boxes", "Junction box");
+				clsVODevice supply = (clsVODevice)Object(doc, "T001");
+				MoveDevice(doc, supply, new Point(60, 200), Keys.None);
+				Point output = _program.Ui(() => supply.ConnOut.Position);
+				MoveDevice(doc, (clsVODevice)Object(doc, "T002"), new Point(output.X + 80, output.Y), Keys.None);
+				clsVOConnector cable = (clsVOConnector)Object(doc, "(T002)");
+				Rectangle label = _program.Ui(() => cable.TextRect);
+				Point grab = new Point(label.X + label.Width / 2, label.Y + label.Height / 2);
+				Mouse(doc, "Move", grab, MouseButtons.None);
+				Mouse(doc, "Down", grab);
+				Mouse(doc, "Move", new Point(grab.X, grab.Y + 10));
+				Mouse(doc, "Move", new Point(grab.X, grab.Y + 50));
+				Mouse(doc, "Up", new Point(grab.X, grab.Y + 50));
+				// From above the cable to below it, straight down.
+				Rectangle moved = _program.Ui(() => cable.TextRect);
+				Assert.True(label.Bottom < output.Y && moved.Top > output.Y);
+				Assert.Equal(label.X, moved.X);
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
 		#region helpers
 
 
