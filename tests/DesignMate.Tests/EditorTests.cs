@@ -55,7 +55,7 @@ namespace SegPlan.Tests
 				});
 				Assert.Single((IDictionary)doc.ProjectData.Segment);
 				PlaceByEnter("Junction boxes", "Junction box");
-				Assert.Equal(new[] { "T001", "T002" }, _program.Ui(() => ((IDictionary)doc.ProjectData.Segment).Keys.Cast<string>().OrderBy(k => k).ToArray()));
+				Assert.Equal(new[] { "T001", "T002" }, SegmentKeys(doc));
 				Assert.NotNull(Object(doc, "(T001)"));
 				Assert.NotNull(Object(doc, "(T002)"));
 				Assert.Equal("T002", _program.Ui(() => Selected(doc).Key));
@@ -271,7 +271,129 @@ namespace SegPlan.Tests
 			}
 		}
 
+		[Fact]
+		public void DevicesAreDeletedByTheDelKeyTheContextMenuAndEditDelete()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Power supplies", "Power supply");
+				PlaceByEnter("Junction boxes", "Junction box");
+				PlaceByEnter("Field devices", "Transmitter");
+				Key(doc.EditorView.SegmentEditor, true, Keys.Delete);
+				Assert.Equal(new[] { "T001", "T002" }, SegmentKeys(doc));
+				Assert.Null(Object(doc, "(T003)"));
+
+				MoveDevice(doc, (clsVODevice)Object(doc, "T001"), new Point(100, 220), Keys.None);
+				MoveDevice(doc, (clsVODevice)Object(doc, "T002"), new Point(250, 220), Keys.None);
+
+				Point at = new Point(250, 220);
+				Mouse(doc, "Move", at, MouseButtons.None);
+				Mouse(doc, "Down", at, MouseButtons.Right);
+				Mouse(doc, "Up", at, MouseButtons.Right);
+				_program.Ui(() =>
+				{
+					ContextMenuStrip menu = (ContextMenuStrip)typeof(BelveRex.Menus.PopupMenu).GetField("shown", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+					menu.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Delete").PerformClick();
+					menu.Close();
+				});
+				Assert.Equal(new[] { "T001" }, SegmentKeys(doc));
+
+				at = new Point(100, 220);
+				Mouse(doc, "Move", at, MouseButtons.None);
+				Mouse(doc, "Down", at);
+				Mouse(doc, "Up", at);
+				ClickMenu(doc, "Edit", "Delete");
+				Assert.Empty(SegmentKeys(doc));
+				Assert.Single(Objects(doc));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
+		[Fact]
+		public void ANoteIsAddedFromTheToolbarAndGetsItsTextFontAndColour()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				ToolStripButton add = _program.Ui(() => (ToolStripButton)Field(doc.EditorView, "_tbbAddNote"));
+				_program.Ui(() => add.PerformClick());
+				Assert.True(_program.Ui(() => add.Checked));
+				Point at = new Point(60, 220);
+				Mouse(doc, "Move", at, MouseButtons.None);
+				Mouse(doc, "Down", at);
+				Mouse(doc, "Up", at);
+				Assert.False(_program.Ui(() => add.Checked));
+				clsVONote note = Objects(doc).OfType<clsVONote>().Single();
+				Assert.Equal(at, _program.Ui(() => note.Position));
+
+				Point inside = new Point(at.X + 5, at.Y + 5);
+				Mouse(doc, "Move", inside, MouseButtons.None);
+				Mouse(doc, "Down", inside);
+				Mouse(doc, "Up", inside);
+				Controls.ctlFormatedTextParam editor = _program.Ui(() => clsGlobals.PropertyEditor.Controls.OfType<Controls.ctlFormatedTextParam>().Single());
+				Data.clsParamFormatedText text = _program.Ui(() => note.Parameters.OfType<Data.clsParamFormatedText>().Single());
+				_program.Ui(() =>
+				{
+					TextBox box = (TextBox)Field(editor, "_textBox");
+					box.Text = "Pump station";
+					Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Return));
+				});
+				Assert.Equal("Pump station", _program.Ui(() => text.StrValue));
+
+				ChooseInDialog(editor, "_btnColor", "_colorDialog", d => ((ColorDialog)d).Color = Color.LightGreen);
+				Assert.Equal(Color.LightGreen.ToArgb(), _program.Ui(() => text.BackColor.ToArgb()));
+				ChooseInDialog(editor, "_btnFont", "_fontDialog", d => ((FontDialog)d).Font = new Font(FontFamily.GenericSerif, 14));
+				Assert.Equal(14, _program.Ui(() => text.FontSize));
+				Assert.Equal(Color.LightGreen.ToArgb(), _program.Ui(() => text.BackColor.ToArgb()));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
 		#region helpers
+
+		private static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+		{
+			return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+		}
+
+		/// <summary>
+		/// Clicks the button that opens a common dialog, makes the choice in it and confirms it.
+		/// </summary>
+		private void ChooseInDialog(Control owner, string button, string dialog, Action<CommonDialog> choose)
+		{
+			CommonDialog common = _program.Ui(() => (CommonDialog)Field(owner, dialog));
+			FieldInfo formField = typeof(CommonDialog).GetField("form", BindingFlags.Instance | BindingFlags.NonPublic);
+			_program.UiAsync(() => ((Button)Field(owner, button)).PerformClick());
+			Form form = null;
+			for (int i = 0; i < 100 && (form = _program.Ui(() => (Form)formField.GetValue(common))) == null || !_program.Ui(() => form.Visible); i++)
+				System.Threading.Thread.Sleep(100);
+			_program.Ui(() => choose(common));
+			_program.UiAsync(() => Descendants(form).OfType<Button>().First(b => b.Text == "OK").PerformClick());
+			for (int i = 0; i < 100 && _program.Ui(() => form.Visible); i++)
+				System.Threading.Thread.Sleep(100);
+		}
+
+		/// <summary>
+		/// Clicks a menu item with the document window restored: the menu of a maximized document
+		/// window holds the window's own items, which have no text.
+		/// </summary>
+		private void ClickMenu(FrmDocument doc, params string[] path)
+		{
+			_program.Ui(() => doc.WindowState = FormWindowState.Normal);
+			_program.ClickMenu(true, path);
+		}
+
+		private string[] SegmentKeys(FrmDocument doc)
+		{
+			return _program.Ui(() => ((IDictionary)doc.ProjectData.Segment).Keys.Cast<string>().OrderBy(k => k).ToArray());
+		}
 
 
 		private static void Raise(Control control, string method, EventArgs e)
