@@ -356,7 +356,166 @@ namespace SegPlan.Tests
 			}
 		}
 
+		[Fact]
+		public void ADevicesAndACablesValuesAreEditedAndWrongValuesAreRefused()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Junction boxes", "Junction box");
+				PlaceByEnter("Field devices", "Generic");
+				MoveDevice(doc, (clsVODevice)Object(doc, "T001"), new Point(100, 200), Keys.None);
+				Point spur = _program.Ui(() => ((clsVODevice)Object(doc, "T001")).ConnSpurs[0].Position);
+				MoveDevice(doc, (clsVODevice)Object(doc, "T002"), new Point(spur.X + 40, spur.Y + 20), Keys.None);
+				Document.clsSegElement element = _program.Ui(() => doc.ProjectData.Segment["T002"]);
+
+				Assert.Equal("Generic field device", _program.Ui(() => clsGlobals.PropertyEditorHeader.Text));
+				Assert.Equal("20.0", Edit("Input current", "abc"));
+				Assert.Equal("20.0", Edit("Input current", "5000"));
+				Assert.Equal("30.0", Edit("Input current", "30"));
+				Assert.Equal("FT-101", Edit("Tag", "FT-101"));
+				Assert.Equal("FT-101", _program.Ui(() => element.Device.Tag.StrValue));
+
+				Rectangle label = _program.Ui(() => ((clsVOConnector)Object(doc, "(T002)")).TextRect);
+				Point at = new Point(label.X + label.Width / 2, label.Y + label.Height / 2);
+				Mouse(doc, "Move", at, MouseButtons.None);
+				Mouse(doc, "Down", at);
+				Mouse(doc, "Up", at);
+				Assert.Equal("50", Edit("Length", "-5"));
+				Assert.Equal("120", Edit("Length", "120"));
+				Assert.Equal("120", _program.Ui(() => element.Cable.Length.StrValue));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
+		[Fact]
+		public void TheProjectsValuesAreEditedWithTheirQuestions()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Field devices", "Generic");
+				Document.clsSegElement element = _program.Ui(() => doc.ProjectData.Segment["T001"]);
+				Point empty = new Point(380, 250);
+				Mouse(doc, "Move", empty, MouseButtons.None);
+				Mouse(doc, "Down", empty);
+				Mouse(doc, "Up", empty);
+
+				_program.UiAsync(() => Edit("Default device current", "30"));
+				Answer("Yes");
+				Assert.Equal("30.0", _program.Ui(() => ((Data.clsDevEndDevice)element.Device).InputCurrent.StrValue));
+				_program.UiAsync(() => Edit("Default cable length", "80"));
+				Answer("No");
+				Assert.Equal("50", _program.Ui(() => element.Cable.Length.StrValue));
+				Assert.Equal("80", _program.Ui(() => doc.ProjectData.DataParams["StdSpurLength"].StrValue));
+
+				_program.UiAsync(() =>
+				{
+					ComboBox box = Descendants(clsGlobals.PropertyEditor).OfType<ComboBox>().Single();
+					box.SelectedItem = box.Items.Cast<object>().First(i => i.ToString() == "Generic cable");
+				});
+				Answer("Yes");
+				Assert.Equal("Generic cable", _program.Ui(() => element.Cable.CableType.StrValue));
+
+				_program.UiAsync(() => Descendants(clsGlobals.PropertyEditor).OfType<Button>().Single(b => b.Visible).PerformClick());
+				CustomControls.frmSelectFBType dialog = _program.WaitForForm<CustomControls.frmSelectFBType>();
+				_program.Ui(() =>
+				{
+					TreeView tree = dialog.Controls.OfType<TreeView>().First();
+					tree.SelectedNode = tree.Nodes[0].Nodes[1];
+					dialog.DialogResult = DialogResult.OK;
+				});
+				for (int i = 0; i < 50 && _program.Ui(() => dialog.Visible); i++)
+					System.Threading.Thread.Sleep(100);
+				Assert.Equal("FOUNDATION fieldbus H1: Hazardous area", _program.Ui(() => doc.ProjectData.SegmentType.StrValue));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
+		[Fact]
+		public void TheDrawingIsZoomedByMenuToolbarAndKeys()
+		{
+			FrmDocument doc = _program.NewDocument();
+			try
+			{
+				PlaceByEnter("Field devices", "Transmitter");
+				ctlSegmentEditor editor = doc.EditorView.SegmentEditor;
+				Func<float> scale = () => _program.Ui(() => (float)Field(editor, "_scale"));
+				ClickMenu(doc, "Zoom", "Zoom In");
+				Assert.Equal(1 / 0.9f, scale(), 4);
+				ClickMenu(doc, "Zoom", "Normal");
+				Assert.Equal(1f, scale());
+				_program.Ui(() => ((ToolStripButton)Field(doc.EditorView, "_tbbZoomMinus")).PerformClick());
+				Assert.Equal(0.9f, scale(), 4);
+				Key(editor, true, Keys.Control | Keys.D0);
+				Assert.Equal(1f, scale());
+				Key(editor, true, Keys.Control | Keys.Add);
+				Assert.Equal(1 / 0.9f, scale(), 4);
+				Key(editor, true, Keys.Control | Keys.Subtract);
+				Assert.Equal(1f, scale(), 4);
+
+				float all = _program.Ui(() =>
+				{
+					Rectangle bounds = (Rectangle)Field(editor, "_drawingBounds");
+					return Math.Min(editor.Width / (float)(bounds.Width + 20), editor.Height / (float)(bounds.Height + 20));
+				});
+				Key(editor, true, Keys.Control | Keys.Shift | Keys.D0);
+				Assert.Equal(all, scale(), 4);
+				ClickMenu(doc, "Zoom", "Fit to page");
+				Assert.Equal(all, scale(), 4);
+
+				// The description box moved off the corner: optimizing moves the drawing back there.
+				_program.Ui(() => ((ToolStripButton)Field(doc.EditorView, "_tbbZoomNormal")).PerformClick());
+				Mouse(doc, "Move", new Point(5, 5), MouseButtons.None);
+				Mouse(doc, "Down", new Point(5, 5));
+				Mouse(doc, "Move", new Point(25, 40));
+				Mouse(doc, "Up", new Point(25, 40));
+				Assert.NotEqual(Point.Empty, _program.Ui(() => ((Rectangle)Field(editor, "_drawingBounds")).Location));
+				ClickMenu(doc, "Zoom", "Percentage");
+				Assert.Equal(Point.Empty, _program.Ui(() => ((Rectangle)Field(editor, "_drawingBounds")).Location));
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+			}
+		}
+
 		#region helpers
+
+		/// <summary>
+		/// Types a value into the property panel's box of the given label and presses Return;
+		/// returns what the box shows then.
+		/// </summary>
+		private string Edit(string label, string value)
+		{
+			return _program.Ui(() =>
+			{
+				Controls.ctlTxtBoxParam editor = clsGlobals.PropertyEditor.Controls.OfType<Controls.ctlTxtBoxParam>()
+					.Single(c => ((Label)Field(c, "_label")).Text == label);
+				editor.TextBox.Text = value;
+				Raise(editor.TextBox, "OnKeyDown", new KeyEventArgs(Keys.Return));
+				return editor.TextBox.Text;
+			});
+		}
+
+		/// <summary>
+		/// Answers the message box that is open with the button of the given text.
+		/// </summary>
+		private void Answer(string button)
+		{
+			Form box = null;
+			for (int i = 0; i < 100 && (box = _program.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"))) == null; i++)
+				System.Threading.Thread.Sleep(100);
+			_program.UiAsync(() => Descendants(box).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick());
+			for (int i = 0; i < 100 && _program.Ui(() => box.Visible); i++)
+				System.Threading.Thread.Sleep(100);
+		}
 
 		private static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
 		{
