@@ -344,11 +344,21 @@ namespace SegPlan.Tests
 				});
 				Assert.Equal("Pump station", _program.Ui(() => text.StrValue));
 
-				ChooseInDialog(editor, "_btnColor", "_colorDialog", d => ((ColorDialog)d).Color = Color.LightGreen);
-				Assert.Equal(Color.LightGreen.ToArgb(), _program.Ui(() => text.BackColor.ToArgb()));
-				ChooseInDialog(editor, "_btnFont", "_fontDialog", d => ((FontDialog)d).Font = new Font(FontFamily.GenericSerif, 14));
+				Choose(_program.Ui(() => (ColorDialog)Field(editor, "_colorDialog")), () => ((Button)Field(editor, "_btnColor")).PerformClick(), form =>
+				{
+					Control lime = Descendants(form).First(c => c.GetType().Name == "SmallColorControl" && ((Color)c.GetType().GetProperty("InternalColor").GetValue(c)).ToArgb() == Color.Lime.ToArgb());
+					Raise(lime, "OnClick", EventArgs.Empty);
+					Descendants(form).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+				});
+				Assert.Equal(Color.Lime.ToArgb(), _program.Ui(() => text.BackColor.ToArgb()));
+				Choose(_program.Ui(() => (FontDialog)Field(editor, "_fontDialog")), () => ((Button)Field(editor, "_btnFont")).PerformClick(), form =>
+				{
+					ListBox sizes = Descendants(form).OfType<ListBox>().First(l => l.Items.Cast<object>().Any(i => i.ToString() == "14"));
+					sizes.SelectedIndex = sizes.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf("14");
+					Descendants(form).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+				});
 				Assert.Equal(14, _program.Ui(() => text.FontSize));
-				Assert.Equal(Color.LightGreen.ToArgb(), _program.Ui(() => text.BackColor.ToArgb()));
+				Assert.Equal(Color.Lime.ToArgb(), _program.Ui(() => text.BackColor.ToArgb()));
 			}
 			finally
 			{
@@ -404,32 +414,25 @@ namespace SegPlan.Tests
 				Mouse(doc, "Down", empty);
 				Mouse(doc, "Up", empty);
 
-				_program.UiAsync(() => Edit("Default device current", "30"));
-				Answer("Yes");
+				Answer(() => Edit("Default device current", "30"), "Yes");
 				Assert.Equal("30.0", _program.Ui(() => ((Data.clsDevEndDevice)element.Device).InputCurrent.StrValue));
-				_program.UiAsync(() => Edit("Default cable length", "80"));
-				Answer("No");
+				Answer(() => Edit("Default cable length", "80"), "No");
 				Assert.Equal("50", _program.Ui(() => element.Cable.Length.StrValue));
 				Assert.Equal("80", _program.Ui(() => doc.ProjectData.DataParams["StdSpurLength"].StrValue));
-
-				_program.UiAsync(() =>
+				Answer(() =>
 				{
 					ComboBox box = Descendants(clsGlobals.PropertyEditor).OfType<ComboBox>().Single();
 					box.SelectedItem = box.Items.Cast<object>().First(i => i.ToString() == "Generic cable");
-				});
-				Answer("Yes");
+				}, "Yes");
 				Assert.Equal("Generic cable", _program.Ui(() => element.Cable.CableType.StrValue));
 
-				_program.UiAsync(() => Descendants(clsGlobals.PropertyEditor).OfType<Button>().Single(b => b.Visible).PerformClick());
-				CustomControls.frmSelectFBType dialog = _program.WaitForForm<CustomControls.frmSelectFBType>();
-				_program.Ui(() =>
-				{
-					TreeView tree = dialog.Controls.OfType<TreeView>().First();
-					tree.SelectedNode = tree.Nodes[0].Nodes[1];
-					dialog.DialogResult = DialogResult.OK;
-				});
-				for (int i = 0; i < 50 && _program.Ui(() => dialog.Visible); i++)
-					System.Threading.Thread.Sleep(100);
+				Modal(() => Descendants(clsGlobals.PropertyEditor).OfType<Button>().Single(b => b.Visible).PerformClick(),
+					() => Application.OpenForms.OfType<CustomControls.frmSelectFBType>().FirstOrDefault(f => f.Visible), dialog =>
+					{
+						TreeView tree = dialog.Controls.OfType<TreeView>().First();
+						tree.SelectedNode = tree.Nodes[0].Nodes[1];
+						dialog.DialogResult = DialogResult.OK;
+					});
 				Assert.Equal("FOUNDATION fieldbus H1: Hazardous area", _program.Ui(() => doc.ProjectData.SegmentType.StrValue));
 			}
 			finally
@@ -486,7 +489,82 @@ namespace SegPlan.Tests
 			}
 		}
 
+		[Fact]
+		public void TheDrawingIsExportedAsBmpAndJpeg()
+		{
+			FrmDocument doc = _program.NewDocument();
+			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
+			try
+			{
+				PlaceByEnter("Field devices", "Transmitter");
+				Rectangle bounds = _program.Ui(() => (Rectangle)Field(doc.EditorView.SegmentEditor, "_drawingBounds"));
+				System.IO.Directory.CreateDirectory(dir);
+				foreach (var format in new[] { System.Drawing.Imaging.ImageFormat.Bmp, System.Drawing.Imaging.ImageFormat.Jpeg })
+				{
+					string file = System.IO.Path.Combine(dir, "drawing." + (format == System.Drawing.Imaging.ImageFormat.Bmp ? "bmp" : "jpg"));
+					Export(doc, file);
+					using (Image image = Image.FromFile(file))
+					{
+						Assert.Equal(format, image.RawFormat);
+						Assert.Equal(new Size(bounds.Right, bounds.Bottom), image.Size);
+					}
+				}
+			}
+			finally
+			{
+				_program.CloseWithoutSaving(doc);
+				System.IO.Directory.Delete(dir, true);
+			}
+		}
+
 		#region helpers
+
+		/// <summary>
+		/// Starts an action that opens a modal dialog, waits for the dialog that find returns,
+		/// answers it on the UI thread and waits until the action has run to its end.
+		/// </summary>
+		private void Modal(Action open, Func<Form> find, Action<Form> answer)
+		{
+			var done = new System.Threading.ManualResetEventSlim();
+			_program.UiAsync(() => { try { open(); } finally { done.Set(); } });
+			Form form = null;
+			for (int i = 0; i < 100 && (form = _program.Ui(() => find())) == null; i++)
+				System.Threading.Thread.Sleep(100);
+			_program.UiAsync(() => answer(form));
+			Assert.True(done.Wait(10000));
+		}
+
+		/// <summary>
+		/// Answers the message box that the action opens with the button of the given text.
+		/// </summary>
+		private void Answer(Action open, string button)
+		{
+			Modal(open, () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"),
+				box => Descendants(box).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick());
+		}
+
+		/// <summary>
+		/// Answers a common dialog that the action opens: makes the choice and confirms it.
+		/// </summary>
+		private void Choose(CommonDialog dialog, Action open, Action<Form> choose)
+		{
+			FieldInfo form = typeof(CommonDialog).GetField("form", BindingFlags.Instance | BindingFlags.NonPublic);
+			Modal(open, () => form.GetValue(dialog) is Form f && f.Visible ? f : null, choose);
+		}
+
+		/// <summary>
+		/// File > Export > Export editor view, answering the save dialog with the file name.
+		/// </summary>
+		private void Export(FrmDocument doc, string file)
+		{
+			SaveFileDialog dialog = _program.Ui(() => (SaveFileDialog)Field(_program.Main, "_exportFileDialog"));
+			Func<string, object> part = name => typeof(FileDialog).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+			Choose(dialog, () => ClickMenu(doc, "File", "Export", "Export editor view"), form =>
+			{
+				((ComboBox)part("fileNameComboBox")).Text = file;
+				((Button)part("openSaveButton")).PerformClick();
+			});
+		}
 
 		/// <summary>
 		/// Types a value into the property panel's box of the given label and presses Return;
@@ -504,39 +582,9 @@ namespace SegPlan.Tests
 			});
 		}
 
-		/// <summary>
-		/// Answers the message box that is open with the button of the given text.
-		/// </summary>
-		private void Answer(string button)
-		{
-			Form box = null;
-			for (int i = 0; i < 100 && (box = _program.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"))) == null; i++)
-				System.Threading.Thread.Sleep(100);
-			_program.UiAsync(() => Descendants(box).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick());
-			for (int i = 0; i < 100 && _program.Ui(() => box.Visible); i++)
-				System.Threading.Thread.Sleep(100);
-		}
-
 		private static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
 		{
 			return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
-		}
-
-		/// <summary>
-		/// Clicks the button that opens a common dialog, makes the choice in it and confirms it.
-		/// </summary>
-		private void ChooseInDialog(Control owner, string button, string dialog, Action<CommonDialog> choose)
-		{
-			CommonDialog common = _program.Ui(() => (CommonDialog)Field(owner, dialog));
-			FieldInfo formField = typeof(CommonDialog).GetField("form", BindingFlags.Instance | BindingFlags.NonPublic);
-			_program.UiAsync(() => ((Button)Field(owner, button)).PerformClick());
-			Form form = null;
-			for (int i = 0; i < 100 && (form = _program.Ui(() => (Form)formField.GetValue(common))) == null || !_program.Ui(() => form.Visible); i++)
-				System.Threading.Thread.Sleep(100);
-			_program.Ui(() => choose(common));
-			_program.UiAsync(() => Descendants(form).OfType<Button>().First(b => b.Text == "OK").PerformClick());
-			for (int i = 0; i < 100 && _program.Ui(() => form.Visible); i++)
-				System.Threading.Thread.Sleep(100);
 		}
 
 		/// <summary>
