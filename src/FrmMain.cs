@@ -2421,7 +2421,11 @@ namespace SegPlan
 				}
 			}
 
-			foreach (string strAttr in regKey.GetSubKeyNames ())
+			// Windows lists subkeys sorted by name, which keeps the index-prefixed recent files in
+			// order; Mono's registry lists them unsorted, so they are sorted here.
+			string[] subKeys = regKey.GetSubKeyNames ();
+			Array.Sort (subKeys);
+			foreach (string strAttr in subKeys)
 			{
 				doReadSettingsFromRegistry (regKey.OpenSubKey (strAttr), xmlOut);
 			}

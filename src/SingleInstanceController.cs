@@ -25,10 +25,9 @@ namespace SegPlan
 
 		private void onStartupNextInstance(object sender, StartupNextInstanceEventArgs e)
 		{
-			// CreateDocument skips args[0], the program's own name.
-			List<string> args = new List<string>();
-			args.Add(Application.ExecutablePath);
-			args.AddRange(e.CommandLine);
+			// The second start hands over the whole command line that Main passed to Run, whose
+			// args[0] is the program's own name; CreateDocument skips it.
+			List<string> args = new List<string>(e.CommandLine);
 			((FrmMain)MainForm).CreateDocument(args.ToArray());
 		}
 	}

@@ -139,14 +139,17 @@ namespace SegPlan.Document
     }
 
     /// <summary>
-    /// Close only signals the event. The dialog closes itself on its next timer tick on its own
-    /// thread. Before Show has been called this does nothing.
+    /// Close signals the event. The dialog closes itself on its next timer tick on its own
+    /// thread, and Close waits for that. Before Show has been called this does nothing.
     /// </summary>
     public new void Close()
     {
 			if (_sync != null)
       {
 				_sync.Set();
+				// Under Mono a modal dialog disables the forms of every thread, so a next progress
+				// dialog shown before this one is gone (Save all) would keep it from closing.
+				_thread.Join();
       }
     }
 
