@@ -23,25 +23,19 @@ namespace SegPlan.Tests
 		[Fact]
 		public void ANewProjectOpensWithEditorReportDescriptionBoxAndProjectParameters()
 		{
-			FrmDocument doc = _program.NewDocument(1);
-			try
+			InNewDocument(doc =>
 			{
 				Assert.Equal("FOUNDATION fieldbus H1: Hazardous area", _program.Ui(() => doc.ProjectData.SegmentType.StrValue));
 				Assert.True(_program.Ui(() => doc.EditorView.Visible && doc.ReportView != null));
 				Assert.IsType<clsVODescriptionBox>(Objects(doc)[0]);
 				Assert.Contains("Segment type", PanelLabels());
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			}, 1);
 		}
 
 		[Fact]
 		public void DevicesArePlacedByDoubleClickAndEnterInTheTreeEachWithItsCable()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				TreeNode supply = Node("Power supplies", "Power supply");
 				_program.Ui(() =>
@@ -59,18 +53,13 @@ namespace SegPlan.Tests
 				Assert.NotNull(Object(doc, "(T001)"));
 				Assert.NotNull(Object(doc, "(T002)"));
 				Assert.Equal("T002", _program.Ui(() => Selected(doc).Key));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
-		public void ADeviceDraggedFromTheTreeNearAFreeConnectorIsConnectedAndALeftDragIsTakenBack()
+		public void ADeviceDraggedFromTheTreeNearAFreeConnectorIsConnectedAndOneDraggedOutAgainIsTakenBack()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Power supplies", "Power supply");
 				Point output = _program.Ui(() => ((clsVODevice)Object(doc, "T001")).ConnOut.Position);
@@ -83,18 +72,13 @@ namespace SegPlan.Tests
 				DragFromTree(doc, "Field devices", "Transmitter", false, new Point(300, 250));
 				Assert.Equal(2, _program.Ui(() => doc.ProjectData.Segment.Count));
 				Assert.Null(Object(doc, "(T003)"));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void MovingADeviceReconnectsItWhileShiftKeepsItsLinksAndCtrlTakesTheChain()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Power supplies", "Power supply");
 				PlaceByEnter("Junction boxes", "Junction box");
@@ -117,18 +101,13 @@ namespace SegPlan.Tests
 				MoveDevice(doc, box, new Point(380, 100), Keys.None);
 				Assert.Equal("", _program.Ui(() => doc.ProjectData.Segment["T001"].OutputKey));
 				Assert.Equal("", _program.Ui(() => doc.ProjectData.Segment["T002"].InputKey));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void ADeviceIsCarriedByItsBitmapOnlyNotByItsLabel()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Field devices", "Transmitter");
 				clsVODevice device = (clsVODevice)Object(doc, "T001");
@@ -136,41 +115,27 @@ namespace SegPlan.Tests
 				Point at = _program.Ui(() => device.Position);
 				// The tag is written 30 right of the bitmap's left edge, beside the 26 wide bitmap.
 				Point label = new Point(at.X + 36, at.Y + 5);
-				Mouse(doc, "Move", label, MouseButtons.None);
-				Mouse(doc, "Down", label);
-				Mouse(doc, "Move", new Point(label.X + 60, label.Y + 40));
-				Mouse(doc, "Up", new Point(label.X + 60, label.Y + 40));
+				Drag(doc, label, new Point(label.X + 60, label.Y + 40));
 				Assert.Equal(new Point(137, 187), at);
 				Assert.Equal(at, _program.Ui(() => device.Position));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void TheDescriptionBoxIsMovedAndResizedAndAfterwardsLetsADeviceOnItBeTaken()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Field devices", "Transmitter");
 				clsVisibleObject box = Objects(doc)[0];
 				clsVODevice device = (clsVODevice)Object(doc, "T001");
-				Mouse(doc, "Move", new Point(5, 5), MouseButtons.None);
-				Mouse(doc, "Down", new Point(5, 5));
-				Mouse(doc, "Move", new Point(25, 15));
-				Mouse(doc, "Up", new Point(25, 15));
+				Drag(doc, new Point(5, 5), new Point(25, 15));
 				Rectangle before = _program.Ui(() => box.DrawingRect);
 				Assert.Equal(new Point(20, 10), before.Location);
 				Assert.True(before.Contains(_program.Ui(() => device.DrawingRect)));
 
 				Point corner = new Point(before.Right - 4, before.Bottom - 4);
-				Mouse(doc, "Move", corner, MouseButtons.None);
-				Mouse(doc, "Down", corner);
-				Mouse(doc, "Move", new Point(corner.X + 20, corner.Y + 20));
-				Mouse(doc, "Up", new Point(corner.X + 20, corner.Y + 20));
+				Drag(doc, corner, new Point(corner.X + 20, corner.Y + 20));
 				Rectangle resized = _program.Ui(() => box.DrawingRect);
 				Assert.Equal(before.Location, resized.Location);
 				Assert.True(resized.Width > before.Width && resized.Height > before.Height);
@@ -181,19 +146,13 @@ namespace SegPlan.Tests
 				MoveDevice(doc, device, new Point(at.X + 13, at.Y + 60), Keys.Shift);
 				Assert.Equal(new Point(at.X, at.Y + 47), _program.Ui(() => device.Position));
 				Assert.Equal(before.Location, _program.Ui(() => box.Position));
-
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void AtTheEditorsEdgeTheMouseIsTakenInClientCoordinates()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Junction boxes", "Junction box");
 				PlaceByEnter("Field devices", "Transmitter");
@@ -233,18 +192,13 @@ namespace SegPlan.Tests
 				Mouse(doc, "Move", new Point(-3, 100));
 				Mouse(doc, "Up", new Point(-3, 100));
 				Assert.Equal(new Point(87, 87), _program.Ui(() => device.Position));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void ACableLabelIsMovedWithTheMouse()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Power supplies", "Power supply");
 				PlaceByEnter("Junction boxes", "Junction box");
@@ -264,18 +218,13 @@ namespace SegPlan.Tests
 				Rectangle moved = _program.Ui(() => cable.TextRect);
 				Assert.True(label.Bottom < output.Y && moved.Top > output.Y);
 				Assert.Equal(label.X, moved.X);
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void DevicesAreDeletedByTheDelKeyTheContextMenuAndEditDelete()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Power supplies", "Power supply");
 				PlaceByEnter("Junction boxes", "Junction box");
@@ -300,40 +249,29 @@ namespace SegPlan.Tests
 				Assert.Equal(new[] { "T001" }, SegmentKeys(doc));
 
 				at = new Point(100, 220);
-				Mouse(doc, "Move", at, MouseButtons.None);
-				Mouse(doc, "Down", at);
-				Mouse(doc, "Up", at);
+				Click(doc, at);
 				ClickMenu(doc, "Edit", "Delete");
 				Assert.Empty(SegmentKeys(doc));
 				Assert.Single(Objects(doc));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void ANoteIsAddedFromTheToolbarAndGetsItsTextFontAndColour()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				ToolStripButton add = _program.Ui(() => (ToolStripButton)Field(doc.EditorView, "_tbbAddNote"));
 				_program.Ui(() => add.PerformClick());
 				Assert.True(_program.Ui(() => add.Checked));
 				Point at = new Point(60, 220);
-				Mouse(doc, "Move", at, MouseButtons.None);
-				Mouse(doc, "Down", at);
-				Mouse(doc, "Up", at);
+				Click(doc, at);
 				Assert.False(_program.Ui(() => add.Checked));
 				clsVONote note = Objects(doc).OfType<clsVONote>().Single();
 				Assert.Equal(at, _program.Ui(() => note.Position));
 
 				Point inside = new Point(at.X + 5, at.Y + 5);
-				Mouse(doc, "Move", inside, MouseButtons.None);
-				Mouse(doc, "Down", inside);
-				Mouse(doc, "Up", inside);
+				Click(doc, inside);
 				Controls.ctlFormatedTextParam editor = _program.Ui(() => clsGlobals.PropertyEditor.Controls.OfType<Controls.ctlFormatedTextParam>().Single());
 				Data.clsParamFormatedText text = _program.Ui(() => note.Parameters.OfType<Data.clsParamFormatedText>().Single());
 				_program.Ui(() =>
@@ -359,18 +297,13 @@ namespace SegPlan.Tests
 				});
 				Assert.Equal(14, _program.Ui(() => text.FontSize));
 				Assert.Equal(Color.Lime.ToArgb(), _program.Ui(() => text.BackColor.ToArgb()));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void ADevicesAndACablesValuesAreEditedAndWrongValuesAreRefused()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Junction boxes", "Junction box");
 				PlaceByEnter("Field devices", "Generic");
@@ -388,31 +321,22 @@ namespace SegPlan.Tests
 
 				Rectangle label = _program.Ui(() => ((clsVOConnector)Object(doc, "(T002)")).TextRect);
 				Point at = new Point(label.X + label.Width / 2, label.Y + label.Height / 2);
-				Mouse(doc, "Move", at, MouseButtons.None);
-				Mouse(doc, "Down", at);
-				Mouse(doc, "Up", at);
+				Click(doc, at);
 				Assert.Equal("50", Edit("Length", "-5"));
 				Assert.Equal("120", Edit("Length", "120"));
 				Assert.Equal("120", _program.Ui(() => element.Cable.Length.StrValue));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void TheProjectsValuesAreEditedWithTheirQuestions()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Field devices", "Generic");
 				Document.clsSegElement element = _program.Ui(() => doc.ProjectData.Segment["T001"]);
 				Point empty = new Point(380, 250);
-				Mouse(doc, "Move", empty, MouseButtons.None);
-				Mouse(doc, "Down", empty);
-				Mouse(doc, "Up", empty);
+				Click(doc, empty);
 
 				Answer(() => Edit("Default device current", "30"), "Yes");
 				Assert.Equal("30.0", _program.Ui(() => ((Data.clsDevEndDevice)element.Device).InputCurrent.StrValue));
@@ -434,18 +358,13 @@ namespace SegPlan.Tests
 						dialog.DialogResult = DialogResult.OK;
 					});
 				Assert.Equal("FOUNDATION fieldbus H1: Hazardous area", _program.Ui(() => doc.ProjectData.SegmentType.StrValue));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void TheDrawingIsZoomedByMenuToolbarAndKeys()
 		{
-			FrmDocument doc = _program.NewDocument();
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Field devices", "Transmitter");
 				ctlSegmentEditor editor = doc.EditorView.SegmentEditor;
@@ -475,29 +394,21 @@ namespace SegPlan.Tests
 
 				// The description box moved off the corner: optimizing moves the drawing back there.
 				_program.Ui(() => ((ToolStripButton)Field(doc.EditorView, "_tbbZoomNormal")).PerformClick());
-				Mouse(doc, "Move", new Point(5, 5), MouseButtons.None);
-				Mouse(doc, "Down", new Point(5, 5));
-				Mouse(doc, "Move", new Point(25, 40));
-				Mouse(doc, "Up", new Point(25, 40));
+				Drag(doc, new Point(5, 5), new Point(25, 40));
 				Assert.NotEqual(Point.Empty, _program.Ui(() => ((Rectangle)Field(editor, "_drawingBounds")).Location));
 				ClickMenu(doc, "Zoom", "Percentage");
 				Assert.Equal(Point.Empty, _program.Ui(() => ((Rectangle)Field(editor, "_drawingBounds")).Location));
-			}
-			finally
-			{
-				_program.CloseWithoutSaving(doc);
-			}
+			});
 		}
 
 		[Fact]
 		public void TheDrawingIsExportedAsBmpAndJpeg()
 		{
-			FrmDocument doc = _program.NewDocument();
-			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
-			try
+			InNewDocument(doc =>
 			{
 				PlaceByEnter("Field devices", "Transmitter");
 				Rectangle bounds = _program.Ui(() => (Rectangle)Field(doc.EditorView.SegmentEditor, "_drawingBounds"));
+				string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
 				System.IO.Directory.CreateDirectory(dir);
 				foreach (var format in new[] { System.Drawing.Imaging.ImageFormat.Bmp, System.Drawing.Imaging.ImageFormat.Jpeg })
 				{
@@ -509,15 +420,43 @@ namespace SegPlan.Tests
 						Assert.Equal(new Size(bounds.Right, bounds.Bottom), image.Size);
 					}
 				}
+				System.IO.Directory.Delete(dir, true);
+			});
+		}
+
+		#region helpers
+
+		/// <summary>
+		/// File > New (0 safe area, 1 hazardous area), runs the job on the new document and closes
+		/// it without saving.
+		/// </summary>
+		private void InNewDocument(Action<FrmDocument> job, int segmentType = 0)
+		{
+			FrmDocument doc = _program.NewDocument(segmentType);
+			try
+			{
+				job(doc);
 			}
 			finally
 			{
 				_program.CloseWithoutSaving(doc);
-				System.IO.Directory.Delete(dir, true);
 			}
 		}
 
-		#region helpers
+		private void Click(FrmDocument doc, Point at)
+		{
+			Mouse(doc, "Move", at, MouseButtons.None);
+			Mouse(doc, "Down", at);
+			Mouse(doc, "Up", at);
+		}
+
+		private void Drag(FrmDocument doc, Point from, Point to)
+		{
+			Mouse(doc, "Move", from, MouseButtons.None);
+			Mouse(doc, "Down", from);
+			Mouse(doc, "Move", to);
+			Mouse(doc, "Up", to);
+		}
 
 		/// <summary>
 		/// Starts an action that opens a modal dialog, waits for the dialog that find returns,
@@ -601,7 +540,6 @@ namespace SegPlan.Tests
 		{
 			return _program.Ui(() => ((IDictionary)doc.ProjectData.Segment).Keys.Cast<string>().OrderBy(k => k).ToArray());
 		}
-
 
 		private static void Raise(Control control, string method, EventArgs e)
 		{
