@@ -325,6 +325,10 @@ namespace SegPlan.Tests
 				Assert.Equal("50", Edit("Length", "-5"));
 				Assert.Equal("120", Edit("Length", "120"));
 				Assert.Equal("120", _program.Ui(() => element.Cable.Length.StrValue));
+
+				Click(doc, new Point(100, 200));
+				_program.Ui(() => Descendants(clsGlobals.PropertyEditor).OfType<CheckBox>().Single(c => c.Text == "Terminator").Checked = true);
+				Assert.Equal("On", _program.Ui(() => doc.ProjectData.Segment["T001"].Device.DeviceData["Terminator"].StrValue));
 			});
 		}
 
