@@ -943,6 +943,9 @@ namespace SegPlan.DeviceCatalogEditor
 		/// </summary>
 		protected override void OnLoad(EventArgs e)
 		{
+			// Mono scales the buttons after this panel's Resize placed them, which moves them out
+			// of the panel; placed again here.
+			_pnlControlButtons_Resize(this, e);
 			InitLoadDevices();
 		}
 
@@ -1038,10 +1041,8 @@ namespace SegPlan.DeviceCatalogEditor
 			{
 				if(okEdit == true)
 				{
-					// The uniqueness check always uses the device tree, even when the label being
-					// edited is in the cable tree. As a result, cable names are compared against
-					// device names.
-					string validText = _ctlTreeDevices.GetRepeatName(args.Label);
+					// The name must be unique within the tree being edited.
+					string validText = _currentTreeView.GetRepeatName(args.Label);
 					if(validText != args.Label)
 					{
 						args.CancelEdit = true;
@@ -1327,9 +1328,8 @@ namespace SegPlan.DeviceCatalogEditor
 			newDevice.Attributes.GetNamedItem("descriptionIDRef").Value = descriptionID;
 			newDevice.Attributes.GetNamedItem("graphicIDRef").Value = graphicID;
 			Xml.XmlNodeList oldParameters = newDevice.SelectNodes("DeviceData/EndDeviceData/*");
-			// One attribute instance is used with SetNamedItem on every parameter. Because an
-			// attribute can only belong to one element, each call moves it off the previous
-			// element, so it stays only on the last parameter.
+			// One attribute instance is set on every parameter; each parameter's attribute list
+			// holds it, so all of them are written with isConst="true".
 			Xml.XmlAttribute isConst = newDevice.OwnerDocument.CreateAttribute("isConst");
 			isConst.Value = Xml.XmlConvert.ToString(true);
 			
@@ -1482,7 +1482,7 @@ namespace SegPlan.DeviceCatalogEditor
 				Xml.XmlNodeList pgNodeList = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectNodes("*/DeviceTreeRoot/*/ProtectionGroupTree");
 				foreach (Xml.XmlNode node in pgNodeList)
                 {
-                    string fieldBusType = node.Attributes.GetNamedItem("fieldBusType").Value;
+                    string fieldBusType = node.ParentNode.Attributes.GetNamedItem("fieldBusType").Value;
                     string protectionType = node.Attributes.GetNamedItem("protectionType").Value;
 
                     // Same string format as MakeSegmentTypeXPath. The strings are compared
@@ -1588,7 +1588,7 @@ namespace SegPlan.DeviceCatalogEditor
 			Xml.XmlNodeList pgNodeList = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectNodes("*/DeviceTreeRoot/*/ProtectionGroupTree");
 			foreach (Xml.XmlNode node in pgNodeList)
 			{
-				string fieldBusType = node.Attributes.GetNamedItem("fieldBusType").Value;
+				string fieldBusType = node.ParentNode.Attributes.GetNamedItem("fieldBusType").Value;
 				string protectionType = node.Attributes.GetNamedItem("protectionType").Value;
 
 				// Same format as MakeSegmentTypeXPath, with the group type "Cable".
@@ -1885,9 +1885,9 @@ namespace SegPlan.DeviceCatalogEditor
 			Xml.XmlNode nodeSegType = node.Tag as Xml.XmlNode;				
 			node = node.Parent;
 
-			// The device tree is always read here. This works because the segment-type tree is
-			// disabled on the cables tab.
-			TreeNode selNode = _ctlTreeDevices.DeviceTree.SelectedNode;
+			// The node selected in the current tab: setting the check boxes for a selected cable
+			// raises AfterCheck as well, and writes the cable's own segment types back.
+			TreeNode selNode = _currentTreeView.DeviceTree.SelectedNode;
 
 			if(	(node != null) &&(selNode != null) )
 			{

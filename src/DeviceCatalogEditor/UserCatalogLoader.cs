@@ -81,7 +81,7 @@ namespace SegPlan.DeviceCatalogEditor
         public string SerializeProjectCatalog(IEnumerable<XmlNode> list)
         {
             Document.frmProgress progressDlg = new SegPlan.Document.frmProgress();
-            progressDlg.SetStateText(DeviceCatalogEditor_Strings.UserCatalog_Save);
+            progressDlg.SetStateText(DeviceCatalogEditor_Strings.Progress_Save);
             progressDlg.Show();
 
             UserCatalogLoader tempCatalog = new UserCatalogLoader();
@@ -124,7 +124,7 @@ namespace SegPlan.DeviceCatalogEditor
             try
             {
                 progressDlg = new SegPlan.Document.frmProgress();
-                progressDlg.SetStateText(DeviceCatalogEditor_Strings.UserCatalog_Load);
+                progressDlg.SetStateText(DeviceCatalogEditor_Strings.Progress_Load);
                 progressDlg.Show();
 
                 //////loading the project data to user device catalog
@@ -178,7 +178,7 @@ namespace SegPlan.DeviceCatalogEditor
                 if (importForm.ShowDialog() != DialogResult.OK) return;
 
                 progressDlg = new SegPlan.Document.frmProgress();
-                progressDlg.SetStateText(DeviceCatalogEditor_Strings.UserCatalog_Import);
+                progressDlg.SetStateText(DeviceCatalogEditor_Strings.Progress_Import);
                 progressDlg.Show();
                 {
                     bool bValidateRequired = false;

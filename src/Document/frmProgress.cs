@@ -126,28 +126,24 @@ namespace SegPlan.Document
 		#endregion
 
 		/// <summary>
-		/// ShowDialog runs on its own background thread, so the calling thread keeps working and
-		/// the dialog does not keep the process alive. The event is created before the thread
-		/// starts so that Close can signal it.
+		/// Shows the window without blocking the calling thread, which keeps working.
 		/// </summary>
 		public new void Show()
 		{
 			_sync   = new AutoResetEvent(false);
-			_thread = new Thread(new ThreadStart(doShow));
-			_thread.IsBackground = true;
-			_thread.Start();
+			// Mono: a dialog on a thread of its own (ShowDialog in doShow) disables the program's
+			// forms from there and draws beside the UI thread, which fails saves and crashes the
+			// process; the window is shown on the calling thread instead.
+			base.Show();
+			Refresh();
     }
 
     /// <summary>
-    /// Close only signals the event. The dialog closes itself on its next timer tick on its own
-    /// thread. Before Show has been called this does nothing.
+    /// Closes and disposes the window.
     /// </summary>
     public new void Close()
     {
-			if (_sync != null)
-      {
-				_sync.Set();
-      }
+			Dispose();
     }
 
     public void SetStateText(string newText) 
