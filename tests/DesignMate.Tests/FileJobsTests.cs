@@ -413,24 +413,12 @@ namespace SegPlan.Tests
 		}
 
 		/// <summary>
-		/// Clicks a menu item without waiting, as ProgramFixture.ClickMenu does; under Mono a
-		/// maximized document puts its system menu, an item without text, into the menu bar.
+		/// Clicks a menu item without waiting, once the running checks are done.
 		/// </summary>
 		private void Menu(params string[] path)
 		{
 			WaitForChecks();
-			_program.UiAsync(() =>
-			{
-				ToolStripItemCollection items = _program.Main.MainMenuStrip.Items;
-				ToolStripMenuItem item = null;
-				foreach (string text in path)
-				{
-					item = items.OfType<ToolStripMenuItem>().First(i => (i.Text ?? "").Replace("&", "") == text);
-					item.ShowDropDown();
-					items = item.DropDownItems;
-				}
-				item.PerformClick();
-			});
+			_program.ClickMenu(false, path);
 		}
 
 		private string[] RecentDocs()
