@@ -1,4 +1,5 @@
 using SegPlan.Data;
+using SegPlan.Document;
 
 namespace SegPlan.Checker
 {
@@ -17,6 +18,7 @@ namespace SegPlan.Checker
         private readonly clsParams _projectParams;
         private readonly clsParams _projectDescription;
         private readonly clsCheckerConfigData _checkerConfigData;
+        private readonly clsProjectData _projectData;
 
         /// <summary>
         /// constructor
@@ -25,13 +27,14 @@ namespace SegPlan.Checker
         /// <param name="newRootObject"></param>
         /// <param name="newProjectDescription"></param>
         /// <param name="newProjectParams"></param>
-        public clsCheckerData(clsXmlErrorDescs newGlobalErrrors, clsCheckObj newRootObject, clsParams newProjectDescription, clsParams newProjectParams, clsCheckerConfigData newCheckerConfigData)
+        public clsCheckerData(clsXmlErrorDescs newGlobalErrrors, clsCheckObj newRootObject, clsParams newProjectDescription, clsParams newProjectParams, clsCheckerConfigData newCheckerConfigData, clsProjectData newProjectData)
         {
             _globalErrors = newGlobalErrrors;
             _rootObject = newRootObject;
             _projectParams = newProjectParams;
             _projectDescription = newProjectDescription;
             _checkerConfigData = newCheckerConfigData;
+            _projectData = newProjectData;
         }
 
         /// <summary>
@@ -72,6 +75,14 @@ namespace SegPlan.Checker
         public clsCheckerConfigData CheckerConfigData
         {
             get { return _checkerConfigData; }
+        }
+
+        /// <summary>
+        /// returns the checked project, whose segment tells the wired connectors
+        /// </summary>
+        public clsProjectData ProjectData
+        {
+            get { return _projectData; }
         }
     }
 }

@@ -18,6 +18,7 @@ namespace SegPlan.Checker
         private clsPowerDistCheckMust _chkPowerDistMust;
         private clsPowerDistCheckIs _chkPowerDistIs;
         private clsCheckObj _root;
+        private clsCheckerData _checkerData;
         private enumCheckerResult _chkResult;
 
         /// <summary>
@@ -43,6 +44,7 @@ namespace SegPlan.Checker
         public void Initialize(clsCheckerData CheckerData)
         {
             _root = CheckerData.RootObject;
+            _checkerData = CheckerData;
             _chkPowerDistMust = new clsPowerDistCheckMust();
             _chkPowerDistMust.Initialize(CheckerData);
             _chkPowerDistIs = new clsPowerDistCheckIs();
@@ -337,8 +339,8 @@ namespace SegPlan.Checker
             foreach (clsCheckObj spur in Obj.Spurs)
                 sRes += doOutCheckerResult(spur, ref bSkipped);
             // The segment element tells which connectors are wired; it is looked up in the
-            // document being edited.
-            clsSegElement element = clsGlobals.CurrentEditDocument.ProjectData.Segment[Obj.Key];
+            // checked project.
+            clsSegElement element = _checkerData.ProjectData.Segment[Obj.Key];
             if (element != null)
             {
                 if (element.Device.HasInConnected)

@@ -396,8 +396,8 @@ namespace SegPlan.Checker
 
         /// <summary>
         /// Lists spurs first, then the in-side chain through doDeviceDataLeft and the out-side
-        /// chain. The order comes from the in and out connections of the element in the current
-        /// edit document.
+        /// chain. The order comes from the in and out connections of the element in the checked
+        /// project.
         /// </summary>
         private string doDeviceData(clsCheckObj Obj)
         {
@@ -407,7 +407,7 @@ namespace SegPlan.Checker
             {
                 res += doOutDeviceData(Out);
             }
-            clsSegElement elem = clsGlobals.CurrentEditDocument.ProjectData.Segment[Obj.Key];
+            clsSegElement elem = _checkerData.ProjectData.Segment[Obj.Key];
             if(elem != null)
             {
                 if(elem.Device.HasInConnected)
@@ -589,7 +589,7 @@ namespace SegPlan.Checker
         /// Uses the same traversal as doDeviceData, so cables appear in the same order as the
         /// devices.
         /// </summary>
-        private static string doCableData(clsCheckObj Obj)
+        private string doCableData(clsCheckObj Obj)
         {
             string res = "";
             bool bHasOut = false, bHasIn = false;
@@ -598,7 +598,7 @@ namespace SegPlan.Checker
             {
                 res += doOutCableData(Out, Obj);
             }
-            clsSegElement elem = clsGlobals.CurrentEditDocument.ProjectData.Segment[Obj.Key];
+            clsSegElement elem = _checkerData.ProjectData.Segment[Obj.Key];
             if(elem != null)
             {
                 if(elem.Device.HasInConnected)

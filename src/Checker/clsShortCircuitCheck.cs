@@ -423,7 +423,7 @@ namespace SegPlan.Checker
             }
 
             // getting in/out check status
-            SegPlan.Document.clsSegElement checkElement = clsGlobals.CurrentEditDocument.ProjectData.Segment[Obj.Key];
+            SegPlan.Document.clsSegElement checkElement = _checkerData.ProjectData.Segment[Obj.Key];
             if (null != checkElement)
             {
                 if (checkElement.Device.HasInConnected) bInConnected = true;

@@ -431,6 +431,9 @@ namespace SegPlan.Document {
         /// </summary>
         public void PrepareDelete() {
             _inDestruction = true;
+            // a running check reads this project until it ends
+            if (_checker != null)
+                _checker.Stop();
             this.DeactivateViews();
             // undo binding of log table
             clsGlobals.ErrorLog.SetBinding(null);

@@ -15,13 +15,14 @@ namespace SegPlan.Document
 	public sealed class clsCheckerManager
 	{
 		/// <summary>
-		/// Written on the worker thread and read by the UI thread; stays at its default until the
-		/// run ends as finished or stopped.
+		/// Written on the worker thread and read by the UI thread, which also sets it to stopped to
+		/// end a run; stays at its default until the run ends as finished or stopped.
 		/// </summary>
 		private enumCheckerStatus _status;
 		private string _errorDescr = "";
 		private readonly clsParams _projectData;
 		private readonly clsParams _projectDesc;
+		private readonly clsProjectData _project;
 		private readonly clsCheckerConfigData _checkerConfigData;
 		private readonly clsSegElementsShadow _srcShadow;
 		private clsSegElementsShadow _shadow;
@@ -46,6 +47,7 @@ namespace SegPlan.Document
 			_projectDesc = new clsParams(projectData.DescParams);
 			_checkerConfigData = new clsCheckerConfigData(projectData.CheckerConfigData);
 			_srcShadow = projectData.Segment.Shadow;
+			_project = projectData;
 		}
 
 		#endregion
@@ -105,6 +107,15 @@ namespace SegPlan.Document
 		}
 
 		/// <summary>
+		/// Asks a running check to stop after its current checker and waits for it to end.
+		/// </summary>
+		public void Stop()
+		{
+			_status = enumCheckerStatus.csStopped;
+			_thread.Join();
+		}
+
+		/// <summary>
 		/// Throws if called before a check has copied the shadow, since _shadow is null until then.
 		/// </summary>
 		public void PrepareDelete()
@@ -158,7 +169,7 @@ namespace SegPlan.Document
 				doCreateCheckObjects();
 
 				//init all checkers
-				clsCheckerData data = new clsCheckerData(_globalErrors, _rootObj, _projectDesc, _projectData, _checkerConfigData);
+				clsCheckerData data = new clsCheckerData(_globalErrors, _rootObj, _projectDesc, _projectData, _checkerConfigData, _project);
 				foreach (ICheckerClass checker in _checkers)
 				{
 					checker.Initialize(data);
@@ -166,7 +177,8 @@ namespace SegPlan.Document
 					enumCheckerResult result = checker.CheckIt();
 					// A checker that fails and does not allow continuing stops the run; checkers
 					// after it never run, but the report is still built.
-					if ((! checker.ContinueAfterFail) && (result == enumCheckerResult.crFailed))
+					if (((! checker.ContinueAfterFail) && (result == enumCheckerResult.crFailed))
+						|| (_status == enumCheckerStatus.csStopped))
 						break;
 				}
 

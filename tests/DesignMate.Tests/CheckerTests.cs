@@ -258,7 +258,7 @@ namespace SegPlan.Tests
 				_program.Ui(() =>
 				{
 					var data = new clsCheckerData(new clsXmlErrorDescs(), new clsCheckObj(seg[1], doc.ProjectData.Segment.Shadow),
-						doc.ProjectData.DescParams, doc.ProjectData.DataParams, doc.ProjectData.CheckerConfigData);
+						doc.ProjectData.DescParams, doc.ProjectData.DataParams, doc.ProjectData.CheckerConfigData, doc.ProjectData);
 					var check = new clsCableLengthCheck();
 					check.Initialize(data);
 					check.CheckItWithHandheldConnected("Handheld: ");
@@ -270,6 +270,44 @@ namespace SegPlan.Tests
 			{
 				_program.CloseWithoutSaving(doc);
 			}
+		}
+
+		[Fact]
+		public void ADocumentClosedWhileItsCheckRunsClosesWithoutAnErrorBox()
+		{
+			FrmDocument doc = _program.NewDocument();
+			clsSegElement[] seg = BuildSegment(doc);
+			Assert.Equal("0", WaitForCheck(doc));
+			// The check of an edit is held where it writes the host's calculated current, before
+			// the power distribution check looks up the wired connectors, until the close has begun.
+			Thread check = null;
+			var reached = new ManualResetEventSlim();
+			var release = new ManualResetEventSlim();
+			try
+			{
+				_program.Ui(() =>
+				{
+					((clsDevMaster)seg[0].Device).InputCurrent.ValuePlain = 30;
+					doc.ProjectData.Segment.Shadow[seg[0].Key].Device.CheckerData["CalculatedCurrent"].OnParameterChange += p =>
+					{
+						check = Thread.CurrentThread;
+						reached.Set();
+						release.Wait();
+					};
+				});
+				Assert.True(reached.Wait(TimeSpan.FromSeconds(30)));
+				_program.UiAsync(() => doc.Close());
+				_program.ClickButton(_program.WaitForForm<frmSaveList>(), "_No");
+				for (int i = 0; i < 300 && clsGlobals.CurrentEditDocument == doc; i++)
+					Thread.Sleep(100);
+			}
+			finally
+			{
+				release.Set();
+			}
+			// A failing check would stop its thread in the error box.
+			Assert.True(check.Join(TimeSpan.FromSeconds(30)));
+			Assert.True(_program.Ui(() => doc.IsDisposed));
 		}
 
 		/// <summary>
