@@ -109,8 +109,8 @@ namespace SegPlan.Checker
         #region Funktions
 
         /// <summary>
-        /// Converts text to ASCII and writes a byte above 'z' as \' followed by its two hex digits.
-        /// Control bytes are dropped, except CR, which becomes \line. Returns empty for null.
+        /// Converts text to code page 1252 and writes a byte above 'z' as \' followed by its two hex
+        /// digits. Control bytes are dropped, except CR, which becomes \line. Returns empty for null.
         /// </summary>
         public static string RtfFilter(string inText)
         {
@@ -118,7 +118,7 @@ namespace SegPlan.Checker
 
             if (inText == null) return string.Empty;
 
-            Encoding enc = Encoding.ASCII;
+            Encoding enc = Encoding.GetEncoding(1252);
             Encoding unic = Encoding.Unicode;
             Byte[] unicode_text = unic.GetBytes(inText);
             Byte[] ascii_text = Encoding.Convert(unic, enc, unicode_text);
@@ -227,10 +227,9 @@ namespace SegPlan.Checker
             template = Report.RTF_property;
             foreach (clsStdParameter param in _checkerData.ProjectParams)
             {
-                // Parameter descriptions and values are inserted without RtfFilter, so they go in
-                // as they are.
+                // Parameter descriptions are inserted without RtfFilter, so they go in as they are.
                 headerText = template.Replace(C_Var_Name, param.Description.Text);
-                headerText = headerText.Replace(C_Var_Value, param.StrValue + param.Unit);
+                headerText = headerText.Replace(C_Var_Value, RtfFilter(param.StrValue + param.Unit));
                 s += headerText.Replace(C_Var_Description, "");
             }
 

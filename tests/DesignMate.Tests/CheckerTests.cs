@@ -48,6 +48,7 @@ namespace SegPlan.Tests
 				Assert.Contains("Power Distribution Check\tSuccess", report);
 				// RtfFilter writes the brace as \'7b, which the report shows as a brace again.
 				Assert.Contains("FT{1} - Transmitter", report);
+				Assert.Contains("40°C", report);
 
 				_program.ClickMenu(false, "File", "Export", "Export report view");
 				Form dialog = null;
