@@ -46,7 +46,7 @@ namespace SegPlan.Tests
 				});
 				PrintPreviewDialog preview = Preview();
 				Assert.True(_program.Ui(() => preview.Document.DefaultPageSettings.Landscape));
-				_program.Ui(() => preview.Close());
+				ClosePreview(preview);
 			}
 			finally
 			{
@@ -62,7 +62,7 @@ namespace SegPlan.Tests
 			{
 				PrintPreviewDialog preview = Preview();
 				PrintDocument printDoc = _program.Ui(() => preview.Document);
-				_program.Ui(() => preview.Close());
+				ClosePreview(preview);
 				PreviewPageInfo[] pages = _program.Ui(() => Render(printDoc));
 				Assert.Equal(_program.Ui(() => printDoc.PrinterSettings.MaximumPage), pages.Length);
 				// A4 portrait in hundredths of an inch, margins 100: the product name above the
@@ -94,7 +94,7 @@ namespace SegPlan.Tests
 				// A preview before must not keep the print from the printer.
 				PrintPreviewDialog preview = Preview();
 				PrintDocument printDoc = _program.Ui(() => preview.Document);
-				_program.Ui(() => preview.Close());
+				ClosePreview(preview);
 
 				string[] before = Pdfs();
 				_program.ClickMenu(false, "File", "Print");
@@ -134,7 +134,7 @@ namespace SegPlan.Tests
 				ContextMenu(doc, "Print Preview");
 				PrintPreviewDialog preview = _program.WaitForForm<PrintPreviewDialog>();
 				PrintDocument printDoc = _program.Ui(() => preview.Document);
-				_program.Ui(() => preview.Close());
+				ClosePreview(preview);
 				Assert.IsType<clsPrintGraphDoc>(printDoc);
 				Assert.True(printDoc.DefaultPageSettings.Landscape);
 				PreviewPageInfo[] pages = _program.Ui(() => Render(printDoc));
@@ -208,6 +208,21 @@ namespace SegPlan.Tests
 			PrintPreviewDialog preview = _program.WaitForForm<PrintPreviewDialog>();
 			Thread.Sleep(1000);
 			return preview;
+		}
+
+		/// <summary>
+		/// Closes a preview and waits until its ShowDialog has returned. A step started before
+		/// that can still run inside the preview's modal loop, ahead of the code after ShowDialog
+		/// (File > Print then prints into the preview's controller). Mono enables the main window
+		/// again at the close already; the preview stays Modal until its loop has ended.
+		/// </summary>
+		private void ClosePreview(PrintPreviewDialog preview)
+		{
+			_program.Ui(() => preview.Close());
+			for (int i = 0; i < 100; i++, Thread.Sleep(100))
+				if (!_program.Ui(() => preview.Modal))
+					return;
+			throw new TimeoutException("the preview's ShowDialog did not return");
 		}
 
 		/// <summary>
