@@ -80,10 +80,10 @@ namespace SegPlan.Tests
 			try
 			{
 				clsSegElement[] seg = BuildSegment(doc);
-				_program.Ui(() => { seg[2].OutputKey = ""; seg[3].InputKey = ""; seg[2].FireSegElementChange(enumElementChangeType.ecConnectionChange); });
+				Relink(doc, () => { seg[2].OutputKey = ""; seg[3].InputKey = ""; seg[2].FireSegElementChange(enumElementChangeType.ecConnectionChange); });
 				Assert.Equal("1", WaitForCheck(doc));
 				Assert.Contains("T002|E|No terminator at the end of the trunk", LogRows());
-				_program.Ui(() => Link(seg[2], 2, seg[3], 1));
+				Relink(doc, () => Link(seg[2], 2, seg[3], 1));
 
 				_program.Ui(() => seg[4].Cable.Length.ValuePlain = 200);
 				Assert.Equal("1", WaitForCheck(doc));
@@ -107,12 +107,12 @@ namespace SegPlan.Tests
 					if (spur == 4)
 					{
 						clsSegElement next = Place(doc, "JunctionBox4");
-						_program.Ui(() => { Link(box, 2, next, 1); Link(next, 2, seg[3], 1); });
+						Relink(doc, () => { Link(box, 2, next, 1); Link(next, 2, seg[3], 1); });
 						box = next;
 						spur = 0;
 					}
 					clsSegElement device = Place(doc, "Transmitter");
-					_program.Ui(() => Link(box, -1, device, 1, spur));
+					Relink(doc, () => Link(box, -1, device, 1, spur));
 					if (members == 11)
 					{
 						_program.Ui(() => { seg[4].Cable.Length.ValuePlain = 100; ((clsParamBool)doc.ProjectData.DataParams["HandheldCheckerField"]).Value = true; });
@@ -139,7 +139,7 @@ namespace SegPlan.Tests
 			{
 				clsSegElement[] seg = BuildSegment(doc);
 				clsSegElement generic = Place(doc, "GenericEndDevice");
-				_program.Ui(() =>
+				Relink(doc, () =>
 				{
 					Link(seg[2], -1, generic, 1, 2);
 					((clsDevMaster)seg[0].Device).InputCurrent.ValuePlain = 400;
@@ -168,7 +168,7 @@ namespace SegPlan.Tests
 				for (int spur = 2; spur < 4; spur++)
 				{
 					clsSegElement device = Place(doc, "Transmitter");
-					_program.Ui(() => Link(seg[2], -1, device, 1, spur));
+					Relink(doc, () => Link(seg[2], -1, device, 1, spur));
 				}
 				_program.Ui(() => ((clsDevMaster)seg[0].Device).InputCurrent.ValuePlain = 250);
 				Assert.Equal("1", WaitForCheck(doc));
@@ -196,7 +196,7 @@ namespace SegPlan.Tests
 				// field device, the last node the field check calculates: 355 mA pass, and the
 				// handheld's 10 mA overload the supply.
 				clsSegElement[] seg = new[] { "HostH1", "PowerSupply28V", "JunctionBox4", "Transmitter" }.Select(id => Place(doc, id)).ToArray();
-				_program.Ui(() =>
+				Relink(doc, () =>
 				{
 					Link(seg[1], -1, seg[0], 1);
 					Link(seg[1], 2, seg[2], 1);
@@ -250,7 +250,7 @@ namespace SegPlan.Tests
 				// A third terminator, and a junction box on a spur of the barrier.
 				clsSegElement[] seg = BuildSegment(doc, "FieldbusBarrier4", "JunctionBox4");
 				clsSegElement term = Place(doc, "BusTerminator");
-				_program.Ui(() => Link(seg[4], 2, term, 1));
+				Relink(doc, () => Link(seg[4], 2, term, 1));
 				Assert.Equal("1", WaitForCheck(doc));
 				Assert.Contains("T007|E|More than 2 terminators", LogRows());
 
@@ -320,7 +320,7 @@ namespace SegPlan.Tests
 		{
 			string[] ids = { "HostH1", "PowerSupply28V", box, "BusTerminator", first, "ValvePositioner" };
 			clsSegElement[] seg = ids.Select(id => Place(doc, id)).ToArray();
-			_program.Ui(() =>
+			Relink(doc, () =>
 			{
 				Link(seg[1], -1, seg[0], 1);
 				Link(seg[1], 2, seg[2], 1);
@@ -348,6 +348,17 @@ namespace SegPlan.Tests
 			}
 			a.FireSegElementChange(enumElementChangeType.ecConnectionChange);
 			b.FireSegElementChange(enumElementChangeType.ecConnectionChange);
+		}
+
+		/// <summary>
+		/// Runs links or unlinks on the UI thread once no check of the document is running. A
+		/// check started by a tick reads the elements while they change, and a link written one
+		/// element after the other would reach it half done.
+		/// </summary>
+		private void Relink(FrmDocument doc, Action links)
+		{
+			WaitForCheck(doc);
+			_program.Ui(links);
 		}
 
 		/// <summary>
