@@ -196,7 +196,7 @@ namespace SegPlan.Checker {
                     } // if
 
                     // A branch without a junction box keeps NaN, and NaN > max is false. This
-                    // error is attached to the cables but leaves _result unchanged.
+                    // error is attached to the cables and marks the check as failed.
                     if (spliceLength > _spliceLengthMax) {
                         clsXmlErrorDesc errDesc = new clsXmlErrorDesc(
                             clsGlobals.ErrorDescs["errSpliceLength"]);
@@ -206,6 +206,7 @@ namespace SegPlan.Checker {
                         foreach (clsDevCable cable in cables) {
                             cable.Errors.Add(errDesc);
                         }
+                        _result = false;
                     }
                 } // if                
             } // if
