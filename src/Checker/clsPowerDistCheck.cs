@@ -286,7 +286,8 @@ namespace SegPlan.Checker
                 else
                     sLine = sLine.Replace(c_Var_Res, _rtfSuccess);
 
-                _lowestVoltage.ValuePlain = Math.Min(_lowestVoltage.ValuePlain, calculatedVoltage.ValuePlain);
+                if (calculatedVoltage != null)
+                    _lowestVoltage.ValuePlain = Math.Min(_lowestVoltage.ValuePlain, calculatedVoltage.ValuePlain);
             }
             sRes += sLine;
 
