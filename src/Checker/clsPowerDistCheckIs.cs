@@ -210,9 +210,6 @@ namespace SegPlan.Checker
                 // Расчеты с учетом сопротивления устройства и прибавления падения напряжения для подаваемого сигнала.
                 double outsDeviceInputVoltage = ObjData.InputVoltageIs - ObjData.SeriesResistance * ObjData.InputCurrentIs - ObjData.VoltageDrop;
 
-                // Вычисление суммы тока спюров, которые идут к хост/мюльти-хост разъемам.
-                foreach (clsCheckObj CheckObject in obj.Spurs) if (CheckObject._connectorAtInputDevice.ConnectorType == Data.enumConnectorType.MHostPowerSupply || CheckObject._connectorAtInputDevice.ConnectorType == Data.enumConnectorType.HostPowerSupply) sumSpursHostCurrent += CheckObject.CableData.InputCurrentIs;
-
                 //Проверить все выходные объекты:
                 foreach (clsCheckObj CheckObject in obj.Outs)
                 {
@@ -272,6 +269,9 @@ namespace SegPlan.Checker
                 case Data.enumDeviceType.dtPowerSupply:
 
                     Data.clsDevPowerSupply SupDevice = obj.Device as Data.clsDevPowerSupply;
+
+                    // Вычисление суммы тока спюров, которые идут к хост/мюльти-хост разъемам.
+                    foreach (clsCheckObj CheckObject in obj.Spurs) if (CheckObject._connectorAtInputDevice.ConnectorType == Data.enumConnectorType.MHostPowerSupply || CheckObject._connectorAtInputDevice.ConnectorType == Data.enumConnectorType.HostPowerSupply) sumSpursHostCurrent += CheckObject.CableData.InputCurrentIs;
 
                     //Выполнить проверку для всех шлейфов:
                     foreach (clsCheckObj CheckObject in obj.Spurs)
