@@ -78,6 +78,8 @@ namespace SegPlan.Checker
             // (result > _chkResult), so a leftover value from an earlier run would mask a better
             // outcome.
             _chkResult = enumCheckerResult.crSkipped;
+            errorCurrent = false;
+            _rtfReport = string.Empty;
             _chkResult = doCheckIt(_root);
             // The helpers, root and data are dropped after each run, so Initialize must be called
             // again before the next CheckIt.
@@ -182,7 +184,7 @@ namespace SegPlan.Checker
                     enumCheckerResult result = _chkPowerDistIs.CheckIt();		//Ist-Pruefung durchfuehren
                     if (result > _chkResult) _chkResult = result;
                     // Each device with a spur short-circuit current appends one more table to
-                    // _rtfReport. The report is never cleared within an instance.
+                    // _rtfReport. The report is cleared only at the start of each run.
                     doCreateCheckerResult();
                 }
             }
@@ -231,8 +233,8 @@ namespace SegPlan.Checker
                     localError.Description.Help = string.Format(localError.Description.Help, strMinInputCurrentNecessary, strMinOutputCurrentValue);
                     localError.Description.Text = SegPlan.Resources.Report.ShortCircuitErrorExtension + localError.Description.Text;
                     objectDevPowerSupply.Errors.Add(localError);
-                    // errorCurrent is never reset. Once it is set, every later device row and
-                    // every later report from this instance shows its currents in red as failed.
+                    // errorCurrent is reset at the start of each run. Once it is set, every later
+                    // device row of this run shows its currents in red as failed.
                     errorCurrent = true;
 
                 }
