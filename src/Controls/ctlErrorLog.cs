@@ -247,7 +247,7 @@ namespace SegPlan.Controls
 		#endregion
 		public void SetBinding(DataSet NewSet)
 		{
-			// Kept so mouse and selection handlers can read rows by the grid's row index.
+			// Kept so the mouse handler knows whether a log is bound.
 			_currentDataSet = NewSet;
 			// Mono's DataGrid ends the current edit on its list manager when it loses the focus,
 			// which fails without a data source: an unbound log shows an empty table instead.
@@ -288,7 +288,7 @@ namespace SegPlan.Controls
 				//If rowIndex = CurrentRowIndex then we want to select and scroll grid to see entire entry
 				this._dataGrid.Select(this._dataGrid.CurrentRowIndex);
 				// Column 0 of the row holds the tag passed to the editor.
-				clsGlobals.CurrentEditDocument.EditorView.SegmentEditor.ActivateTag(_currentDataSet.Tables[0].Rows[this._dataGrid.CurrentRowIndex][0].ToString());
+				clsGlobals.CurrentEditDocument.EditorView.SegmentEditor.ActivateTag(((DataRowView)this._dataGrid.BindingContext[this._dataGrid.DataSource, this._dataGrid.DataMember].Current)[0].ToString());
 			}
 			this.Focus();
 
@@ -309,7 +309,7 @@ namespace SegPlan.Controls
 			}
 			if (_currentDataSet != null)
 			{
-				System.Data.DataRow dr = _currentDataSet.Tables[0].Rows[ht.Row];
+				System.Data.DataRow dr = ((DataRowView)((CurrencyManager)this._dataGrid.BindingContext[this._dataGrid.DataSource, this._dataGrid.DataMember]).List[ht.Row]).Row;
 				if (dr != null)
 				{
 					// The tooltip is reset only when the row changes, so moving within a row does
