@@ -297,9 +297,10 @@ namespace SegPlan.Controls
 					{
 						_parameter.StrValue = _textBox.Text;
 					}
-					// Always reloads from the parameter, so an invalid entry is reverted and a
-					// valid one shows the stored form.
-					_textBox.Text = _parameter.StrValue;
+					// Reloads from the parameter only where it differs, so an invalid entry is
+					// reverted and the caret stays where the line break goes.
+					if (_textBox.Text != _parameter.StrValue)
+						_textBox.Text = _parameter.StrValue;
 					_textBox.ForeColor = SystemColors.WindowText;
 					// The multiline box keeps the Return so a line break is inserted.
 					if (!_textBox.Multiline)
