@@ -155,12 +155,14 @@ namespace SegPlan.Controls
 				// below the label at X = width - 100. For example, width 150 with label right 70
 				// leaves 80, so X becomes 50.
 				this._rectListBox.X = this._rectLabel.Right;
+				this._rectListBox.Y = 0;
 				// Does the edit plus unit no fit next to label ?
 				this._rectListBox.Width = Math.Max(0, this._rectClient.Width - this._rectListBox.Left);
 				if (this._rectListBox.Width < c_ListBoxMinWidth)
 				{
 					this._rectListBox.Y = this._rectLabel.Bottom + c_LabelYOffset;
 					this._rectListBox.X = this._rectClient.Width - c_ListBoxMinWidth;
+					this._rectListBox.Width = c_ListBoxMinWidth;
 				}
 			}
 			// adjust height
