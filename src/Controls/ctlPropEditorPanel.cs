@@ -378,10 +378,9 @@ namespace SegPlan.Controls {
 		private void fireSelected(clsPropertyEditorElement obj)
 			{
 
-			// Delegate BeginInvoke runs the handler on a thread-pool thread. Handlers must marshal
-			// to the UI thread before touching controls.
+			// The handler runs on the calling UI thread, so it may touch controls directly.
 			if( OnParamSelected != null ) 
-				OnParamSelected.BeginInvoke(obj,null,null);
+				OnParamSelected(obj);
 			}
 		#endregion
 
