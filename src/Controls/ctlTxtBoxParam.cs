@@ -370,9 +370,11 @@ namespace SegPlan.Controls
 						{
 							_parameter.StrValue = _textBox.Text;
 						}
-						// The box is always reloaded from the parameter, so invalid text reverts
-						// and valid text shows the stored form.
-						_textBox.Text = _parameter.StrValue;
+						// The box is reloaded from the parameter where it differs, so invalid text
+						// reverts, valid text shows the stored form and the caret of a multiline
+						// box stays where the line break goes.
+						if (_textBox.Text != _parameter.StrValue)
+							_textBox.Text = _parameter.StrValue;
 						_textBox.ForeColor = SystemColors.WindowText;
 						if (!_textBox.Multiline)
 							e.Handled = true;
@@ -447,6 +449,7 @@ namespace SegPlan.Controls
 				{
 					// default: Edit field comes after label.
 					_rectTxtBox.X = _rectLabel.Right;
+					_rectTxtBox.Y = 0;
 					_rectTxtBox.Width = Math.Max(0, _rectUnit.Left - _rectTxtBox.Left);
 					// If there is no room beside the label, the box moves below it at the minimum
 					// width of 60, right-aligned to the unit.
@@ -454,6 +457,7 @@ namespace SegPlan.Controls
 					{
 						_rectTxtBox.Y = _rectLabel.Bottom + c_LabelYOffset;
 						_rectTxtBox.X = _rectUnit.Left - c_TxtBoxMinWidth;
+						_rectTxtBox.Width = c_TxtBoxMinWidth;
 					}
 				}
 				_rectUnit.Y = _rectTxtBox.Top + ((!_isAction) ? c_LabelYOffset : 0);
