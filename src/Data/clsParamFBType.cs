@@ -133,6 +133,8 @@ namespace SegPlan.Data
 			_descFB = null;
 			_descProtection = null;
 			_description = null;
+			if (node == null)
+				return false;
 			
 			XmlNode nodeAttr = node.Attributes.GetNamedItem("protectionType");
 			if (nodeAttr == null)
@@ -197,7 +199,8 @@ namespace SegPlan.Data
 				string xpath = String.Format("*/DeviceTreeRoot/FieldBusTree[@fieldBusType=\"{0}\"]/ProtectionGroupTree[@protectionType=\"{1}\"]",
 					_idFB, _idProtection);
 				XmlNode selNode = clsXmlMainCatalog.Instance().Document.SelectSingleNode(xpath);
-				// If no catalog node matches the stored ids, this call gets null.
+				// If no catalog node matches the stored ids, this call gets null and only clears
+				// the descriptions.
 				readDescriptions(selNode);
 			}
 			return true;
