@@ -218,11 +218,13 @@ namespace SegPlan.Data
 
 			clsSerialize.SerializeAttribute(bWrite,xDoc,XElement,"Value",ref this._value);
 
-			// These run on write as well, so after saving the fields hold their RGB-only round
-			// trip.
-			this._FontStyle = (System.Drawing.FontStyle) ulFont;
-			this._color     = System.Drawing.ColorTranslator.FromWin32(iColor);
-			this._backColor = System.Drawing.ColorTranslator.FromWin32(iBackColor);
+			// These run on read only, so after saving the fields keep their full colours.
+			if (!bWrite)
+			{
+				this._FontStyle = (System.Drawing.FontStyle) ulFont;
+				this._color     = System.Drawing.ColorTranslator.FromWin32(iColor);
+				this._backColor = System.Drawing.ColorTranslator.FromWin32(iBackColor);
+			}
 
 			return true;
 		}
