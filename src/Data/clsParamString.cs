@@ -34,6 +34,7 @@ namespace SegPlan.Data
         public clsParamString(clsParamString srcObj) : base(srcObj)
         {
             _value = srcObj._value;
+            _maxLength = srcObj._maxLength;
         }
 
         /// <summary>
