@@ -75,6 +75,8 @@ namespace SegPlan.Data
 
 		private enumErrorType _errorLevel = enumErrorType.None;
 
+		private string _noErrorDescText = null;
+
 		#endregion private members
 
 		#region c'tors + d'tor
@@ -89,6 +91,7 @@ namespace SegPlan.Data
 		public clsXmlErrorDescs(clsXmlErrorDescs ToCopy)
 		{
 			this._errorLevel = ToCopy._errorLevel;
+			this._noErrorDescText = ToCopy._noErrorDescText;
 			foreach (clsXmlErrorDesc errorDesc in ToCopy)
 			{
 				this.Add(errorDesc);
@@ -162,9 +165,12 @@ namespace SegPlan.Data
 					// The fallback entry must exist; the XmlNode constructor guarantees it by
 					// throwing when C_errNoErrorDesc is missing.
 					errorDesc = (clsXmlErrorDesc) Dictionary[C_errNoErrorDesc];
-					// This changes the shared fallback entry in place, so after the first unknown
-					// key its format placeholder is gone and later keys are not inserted.
-					errorDesc.Description.Text = string.Format(errorDesc.Description.Text, key);
+					// The shared fallback entry is formatted from its original text for each key.
+					if (_noErrorDescText == null)
+					{
+						_noErrorDescText = errorDesc.Description.Text;
+					}
+					errorDesc.Description.Text = string.Format(_noErrorDescText, key);
 				}
 				return errorDesc;
 			}
@@ -197,15 +203,17 @@ namespace SegPlan.Data
 
 		public void Remove(string key)
 		{
-			// The indexer never returns null for a known fallback, so an unknown key ends up
-			// removing the no-description entry.
-			clsXmlErrorDesc errorDesc = this[key];
+			// The key is looked up as it is, then with the segment type suffix.
+			clsXmlErrorDesc errorDesc = (clsXmlErrorDesc) Dictionary[key];
 			if (errorDesc == null)
 			{
 				key = translateErrorMessage(key);
-				errorDesc = this[key];
+				errorDesc = (clsXmlErrorDesc) Dictionary[key];
 			}
-			this.Remove(errorDesc);
+			if (errorDesc != null)
+			{
+				this.Remove(errorDesc);
+			}
 		}
 
 		public void Remove(clsXmlErrorDesc Element)
