@@ -335,7 +335,7 @@ namespace SegPlan.Data {
 			{
 				// The document is cleared on errors so Document never exposes a catalog that
 				// failed validation.
-				_xmlDocRoot.InnerXml = string.Empty;
+				_xmlDocRoot.RemoveAll();
 				ShowParserError();
 			}
 		}
