@@ -249,14 +249,12 @@ namespace SegPlan.DeviceCatalogEditor
 		{
 			bool bCheckParent = false;
 
-			// Checking walks up to the root without changing the parents on the way; only the
-			// root's Checked is set here.
+			// Checking walks up to the root and sets each node's Checked on the way.
 			if( bChecked )
 			{
+				nodeRoot.Checked = bChecked;
 				if( nodeRoot.Parent != null ) 
 					checkParents( nodeRoot.Parent, bChecked );
-				else
-					nodeRoot.Checked = bChecked;
 			}
 			else	// Uncheck
 			{
@@ -339,9 +337,9 @@ namespace SegPlan.DeviceCatalogEditor
 				{
 					i = Convert.ToInt32(objMatch.Groups[2].Value);
 					string s=objMatch.Groups[1].Value;
-					// Matches by prefix only, so suffixes from any base that strName starts with
-					// are collected too.
-					if(strName.StartsWith(s) &&!(AlNum.Contains(i)))
+					// Matches the base itself or a numbered name built on that base, so only
+					// suffixes of the requested name's base are collected.
+					if((strName == s || strName.StartsWith(s + " (")) &&!(AlNum.Contains(i)))
 					{
 						AlNum.Add(i);
 						strNameTmp = s;
