@@ -354,7 +354,10 @@ namespace SegPlan.Document
 			else
 			{
 				// Read Content from the XML File
+				foreach(clsSegElement Element in this)
+					Element.OnElementChange -= _event;
 				Clear();
+				_shadow.Clear();
 				
 				// Loop over all Child Nodes and Read Element for each child node
 				foreach(XmlNode XNode in XElement.ChildNodes)
