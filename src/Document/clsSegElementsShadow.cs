@@ -34,8 +34,8 @@ namespace SegPlan.Document
 		{
 			_mutex.WaitOne();
 
-			foreach (clsSegElement f in ToCopy)
-				Add(f);
+			foreach (DictionaryEntry d in ToCopy)
+				Add((clsSegElement)d.Value);
 
 			_mutex.ReleaseMutex();
 		}
