@@ -148,6 +148,11 @@ namespace SegPlan.Document
 
     public void SetStateText(string newText) 
 		{
+			if (InvokeRequired)
+			{
+				Invoke(new MethodInvoker(delegate { SetStateText(newText); }));
+				return;
+			}
 			_lblState.Text= newText;
 			_lblState.Invalidate();
 		}
