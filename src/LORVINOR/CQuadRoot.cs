@@ -76,7 +76,8 @@ namespace LORVINOR
                 if (_u_out != null)
                     return _u_out;
                 if (_i_in != null)
-                    return _i_in * Z_sub;
+                    return _quad == null ? _i_in * Z_sub
+                        : _i_in * Z_sub / (_quad.A21 * Z_sub + _quad.A22);
                 
                 return null;
             }
