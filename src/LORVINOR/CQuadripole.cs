@@ -73,7 +73,7 @@ namespace LORVINOR
         /// </summary>
         public CComplex calc_u2_given_u1_ZL(CComplex u1, CComplex ZL)
         {
-            return ZL / (A12 + (A11 * ZL));
+            return u1 * ZL / (A12 + (A11 * ZL));
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace LORVINOR
         /// </summary>
         public CComplex calc_u1_given_u2_ZL(CComplex u2, CComplex ZL)
         {
-            return (A12 + (A11 * ZL)) / ZL;
+            return u2 * (A12 + (A11 * ZL)) / ZL;
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace LORVINOR
         /// </summary>
         public CComplex calc_i1_given_i2_ZL(CComplex i2, CComplex ZL)
         {
-            return ((new CComplex(-1.0, 0.0)) / ((A21 * ZL) + A22));
+            return ((new CComplex(-1.0, 0.0)) * ((A21 * ZL) + A22) * i2);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace LORVINOR
         /// </summary>
         public CComplex calc_i2_given_i1_ZL(CComplex i1, CComplex ZL)
         {
-            return ((CComplex)(-1.0) * ((A21 * ZL) + A22));
+            return ((CComplex)(-1.0) * i1 / ((A21 * ZL) + A22));
         }
 
         /// <summary>
