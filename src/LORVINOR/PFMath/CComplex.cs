@@ -135,7 +135,7 @@ namespace LORVINOR.PFMath
 
                         public static double Arg(CComplex a)
                                 {
-                                        return  Math.Atan( a.Img/a.Real );
+                                        return  Math.Atan2( a.Img, a.Real );
                                 }
                 
                        public double Img
