@@ -124,13 +124,13 @@ namespace LORVINOR.PFMath
 		
 		public static bool operator == (CComplexMatrix_2x2 a, CComplexMatrix_2x2 b)
 		{
-			if ((object)a == null || (object)b == null) return false;
+			if ((object)a == null || (object)b == null) return (object)a == (object)b;
 			return ( (a.A11 == b.A11) && (a.A12 == b.A12) && (a.A21 == b.A21) && (a.A22 == b.A22) );
 		}
 
 		public static bool operator != (CComplexMatrix_2x2 a, CComplexMatrix_2x2 b)
 		{
-			if ((object)a == null || (object)b == null) return false;
+			if ((object)a == null || (object)b == null) return (object)a != (object)b;
 			return ( (a.A11 != b.A11) | (a.A12 != b.A12) | (a.A21 != b.A21) | (a.A22 != b.A22) );
 		}
 
