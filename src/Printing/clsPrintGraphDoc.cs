@@ -85,7 +85,7 @@ namespace SegPlan.Printing
 
         /// <summary>
         /// Prints one sheet per call and moves the offset one sheet width to the right. When the
-        /// drawing reports no items at the new offset, it starts the next row at X = 0 and bumps
+        /// drawing reports no items at the new offset, it starts the next row at the draw area's X and bumps
         /// the row counter. When the next row is empty as well, printing stops. Example: with
         /// bounds 700 wide, sheets are printed at X = 0, 700, 1400 until NoMoreItems holds.
         /// </summary>
@@ -117,9 +117,9 @@ namespace SegPlan.Printing
             if (_extDraw.NoMoreItems(e.Graphics, drawingOffset))
             {
                 drawingOffset.Y += printBounds.Height;
-                // The row restarts at 0, not at the draw area's X that BeginPrint stored. So later
-                // rows are aligned to 0 even when the first row began elsewhere.
-                drawingOffset.X = 0;
+                // The row restarts at the draw area's X, as BeginPrint does for the first row, so
+                // every row shares the same horizontal origin.
+                drawingOffset.X = _extDraw.GetDrawArea().X;
 
                 _iPageH = 1;
                 _iPageV++;
