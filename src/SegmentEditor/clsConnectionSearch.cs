@@ -42,6 +42,8 @@ namespace SegPlan.SegmentEditor
 
         public void PerformChanges()
         {
+            if (_currentDev == null)
+                return;
             if (_bConnFound)
             {
                 // Dropped back onto the device it is already attached to: nothing to rewire.
@@ -89,7 +91,7 @@ namespace SegPlan.SegmentEditor
 
             // if it comes to an change HostPowerSupply -> nearest device have to be empty
             if (_nearestConn.ConnectorType == enumConnectorType.HostPowerSupply)
-                DoReplaceKey(SegElm, _nearestDev.Key, string.Empty);
+                DoReplaceKey(SegElm, _currentDev.Key, string.Empty);
 
             // if it comes to an change: currentConn = HostPowerSupply ->  current device have to completely disconnect
             if (_currentConn.ConnectorType == enumConnectorType.HostPowerSupply || _currentConn.ConnectorType == enumConnectorType.MHostPowerSupply)
