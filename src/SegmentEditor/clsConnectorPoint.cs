@@ -19,6 +19,8 @@ namespace SegPlan.SegmentEditor
 			_conDesc		= conDesc;
             // Until a reference point is set, the line is the untranslated description itself.
             _line = _conDesc;
+            // Likewise the position starts at the description's first point.
+            if (_conDesc.Count > 0) _pos = _conDesc[0];
 		}
 		public Point ReferencePoint
 		{
