@@ -1218,7 +1218,7 @@ namespace SegPlan.SegmentEditor
                         pt.Offset(iOffset, iPosY);
                         _lineBMaster.Add(pt);
                     }
-                    _rectBMaster.Location = new Point(_location.X, iPosY);
+                    _rectBMaster.Location = new Point(iOffset, iPosY);
                     _rectBMaster.Size = _bmpBMaster.Size;
                     _drawingRect = Rectangle.Union(_drawingRect, _rectBMaster);
                 }
