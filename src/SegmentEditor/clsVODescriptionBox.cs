@@ -309,11 +309,11 @@ namespace SegPlan.SegmentEditor
         public override bool MouseMoveOutOffscreenTest(System.Drawing.Point offset, Keys Modifiers)
         {
             Point pt = _location;
-            // Zero counts as outside here, so an X or Y of 0 is rejected.
+            // Zero counts as inside, so the box can move along the edge at its default (0, 0).
             pt.Offset(offset.X, offset.Y);
             /* must be within the positive quadrant ... */
-            if (pt.Y <= 0) return false;
-            if (pt.X <= 0) return false;
+            if (pt.Y < 0) return false;
+            if (pt.X < 0) return false;
             return true;
         }
 

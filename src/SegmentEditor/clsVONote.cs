@@ -180,10 +180,10 @@ namespace SegPlan.SegmentEditor
 		{
 			Point tempPoint = _location;
 			tempPoint.Offset(offset);
-			// Rejects any move that would bring x or y to 0 or below.
-			if(tempPoint.Y<=0)
+			// Rejects any move that would bring x or y below 0.
+			if(tempPoint.Y<0)
 				return false;
-			if(tempPoint.X<=0)
+			if(tempPoint.X<0)
 				return false;
 			return true;
 		}
