@@ -124,6 +124,17 @@ namespace SegPlan.Tests
 				}
 				Assert.Equal("1", WaitForCheck(doc));
 				Assert.Equal(33, LogRows().Count(r => r.EndsWith("|E|Too many devices")));
+				// Sorted by the tag column, the first row shown still selects the element it names.
+				string first = _program.Ui(() =>
+				{
+					DataGrid grid = (DataGrid)clsGlobals.ErrorLog.Controls.Find("_dataGrid", true)[0];
+					DataView view = (DataView)((CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember]).List;
+					view.Sort = view.Table.Columns[0].ColumnName + " DESC";
+					grid.CurrentCell = new DataGridCell(1, 0);
+					grid.CurrentCell = new DataGridCell(0, 1);
+					return view[0][0].ToString();
+				});
+				Assert.Equal(first, _program.Ui(() => ((clsVisibleObject)clsGlobals.PropertyEditor.Tag).Key));
 			}
 			finally
 			{
