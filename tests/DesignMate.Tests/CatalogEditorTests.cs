@@ -97,6 +97,12 @@ namespace SegPlan.Tests
 			Click(editor, "_btnNew");
 			Rename(_program.Ui(() => cables.Nodes[1]), "User cable", "OK");
 			Assert.Equal(new[] { "User cable", "User cable (1)" }, Texts(cables));
+			// A copy is numbered after its own name, not after a shorter name it starts with.
+			TreeNode first = _program.Ui(() => cables.Nodes[0]);
+			Rename(first, "User cable long");
+			_program.Ui(() => cables.SelectedNode = first);
+			Click(editor, "_btnCopy");
+			Assert.Equal(new[] { "User cable (1)", "User cable long", "User cable long (1)" }, Texts(cables).OrderBy(t => t));
 			CloseEditor(editor, "No");
 		}
 
