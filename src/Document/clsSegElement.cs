@@ -231,106 +231,106 @@ namespace SegPlan.Document
         public bool XMLSerialize(bool bWrite, XmlDocument xDoc, XmlElement XElement)
         {
             clsDevCable cable = null;
-            var num = 0;
+            var version = 0;
             var templateID = "";
-            clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref num);
+            clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref version);
             clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Key", ref _key);
             if (bWrite)
             {
                 if (_cable != null)
                 {
-                    var node = xDoc.CreateElement("Cable");
-                    XElement.AppendChild(node);
-                    clsSerialize.SerializeAttribute(xDoc, node, "SegmentXPath", _cable.SegmentXPath);
-                    clsSerialize.SerializeAttribute(xDoc, node, "DeviceXPath", _cable.DeviceXPath);
-                    clsSerialize.SerializeAttribute(xDoc, node, "TemplateID", _cable.TemplateID);
-                    clsSerialize.SerializeElement(true, xDoc, node, "Data", _cable);
+                    var cableElement = xDoc.CreateElement("Cable");
+                    XElement.AppendChild(cableElement);
+                    clsSerialize.SerializeAttribute(xDoc, cableElement, "SegmentXPath", _cable.SegmentXPath);
+                    clsSerialize.SerializeAttribute(xDoc, cableElement, "DeviceXPath", _cable.DeviceXPath);
+                    clsSerialize.SerializeAttribute(xDoc, cableElement, "TemplateID", _cable.TemplateID);
+                    clsSerialize.SerializeElement(true, xDoc, cableElement, "Data", _cable);
                 }
                 if (_device != null)
                 {
-                    var xElement = xDoc.CreateElement("Device");
-                    XElement.AppendChild(xElement);
-                    clsSerialize.SerializeAttribute(xDoc, xElement, "SegmentXPath", _device.SegmentXPath);
-                    clsSerialize.SerializeAttribute(xDoc, xElement, "DeviceXPath", _device.DeviceXPath);
-                    clsSerialize.SerializeAttribute(xDoc, xElement, "TemplateID", _device.TemplateID);
-                    clsSerialize.SerializeElement(true, xDoc, xElement, "Data", _device);
+                    var deviceElement = xDoc.CreateElement("Device");
+                    XElement.AppendChild(deviceElement);
+                    clsSerialize.SerializeAttribute(xDoc, deviceElement, "SegmentXPath", _device.SegmentXPath);
+                    clsSerialize.SerializeAttribute(xDoc, deviceElement, "DeviceXPath", _device.DeviceXPath);
+                    clsSerialize.SerializeAttribute(xDoc, deviceElement, "TemplateID", _device.TemplateID);
+                    clsSerialize.SerializeElement(true, xDoc, deviceElement, "Data", _device);
                 }
             }
             else
             {
-                var xText = (XmlElement)XElement.SelectSingleNode("Cable");
-                if (xText != null)
+                var child = (XmlElement)XElement.SelectSingleNode("Cable");
+                if (child != null)
                 {
                     // The SegmentXPath and DeviceXPath attributes are required on read; a missing
                     // one throws NullReferenceException.
-                    var value = xText.Attributes.GetNamedItem("SegmentXPath").Value;
-                    var s = xText.Attributes.GetNamedItem("DeviceXPath").Value;
-                    var node = xText.Attributes.GetNamedItem("TemplateID");
-                    if (node != null)
+                    var segmentXPath = child.Attributes.GetNamedItem("SegmentXPath").Value;
+                    var deviceXPath = child.Attributes.GetNamedItem("DeviceXPath").Value;
+                    var templateAttr = child.Attributes.GetNamedItem("TemplateID");
+                    if (templateAttr != null)
                     {
-                        templateID = node.Value;
+                        templateID = templateAttr.Value;
                     }
-                    XmlNode xmlNode = clsXmlMainCatalog.Instance().Document;
-                    if (value.Length > 0)
+                    XmlNode segmentNode = clsXmlMainCatalog.Instance().Document;
+                    if (segmentXPath.Length > 0)
                     {
-                        xmlNode = xmlNode.SelectSingleNode(value);
+                        segmentNode = segmentNode.SelectSingleNode(segmentXPath);
                     }
-                    var xText1 = xmlNode.SelectSingleNode(s);
-                    if (xText1 == null)
+                    var deviceIDNode = segmentNode.SelectSingleNode(deviceXPath);
+                    if (deviceIDNode == null)
                     {
-                        s = s.Replace("deviceIDRef", "oldDeviceIDRef");
-                        xText1 = xmlNode.SelectSingleNode(s);
-                        if (xText1 == null)
+                        deviceXPath = deviceXPath.Replace("deviceIDRef", "oldDeviceIDRef");
+                        deviceIDNode = segmentNode.SelectSingleNode(deviceXPath);
+                        if (deviceIDNode == null)
                         {
-                            var str3 = templateID.Length > 0 ? templateID : "GenericCable";
-                            s = $".//DeviceGroupTree/DeviceID[@deviceIDRef = \"{str3}\"]";
-                            xText1 = xmlNode.SelectSingleNode(s);
+                            var deviceID = templateID.Length > 0 ? templateID : "GenericCable";
+                            deviceXPath = $".//DeviceGroupTree/DeviceID[@deviceIDRef = \"{deviceID}\"]";
+                            deviceIDNode = segmentNode.SelectSingleNode(deviceXPath);
                         }
                     }
-                    if (xText1 != null)
+                    if (deviceIDNode != null)
                     {
-                        cable = clsXmlMainCatalog.Instance().CreateDevice(xText1) as clsDevCable;
+                        cable = clsXmlMainCatalog.Instance().CreateDevice(deviceIDNode) as clsDevCable;
                         if (cable != null)
                         {
-                            clsSerialize.SerializeElement(false, xDoc, xText, "Data", cable);
+                            clsSerialize.SerializeElement(false, xDoc, child, "Data", cable);
                         }
                     }
                 }
                 // The device is read after the cable so an empty cable tag can be derived from the
                 // device tag. The cable is assigned only afterwards.
-                xText = (XmlElement)XElement.SelectSingleNode("Device");
-                if (xText != null)
+                child = (XmlElement)XElement.SelectSingleNode("Device");
+                if (child != null)
                 {
-                    var value = xText.Attributes.GetNamedItem("SegmentXPath").Value;
-                    var s = xText.Attributes.GetNamedItem("DeviceXPath").Value;
-                    var node1 = xText.Attributes.GetNamedItem("TemplateID");
-                    if (node1 != null)
+                    var segmentXPath = child.Attributes.GetNamedItem("SegmentXPath").Value;
+                    var deviceXPath = child.Attributes.GetNamedItem("DeviceXPath").Value;
+                    var templateAttr = child.Attributes.GetNamedItem("TemplateID");
+                    if (templateAttr != null)
                     {
-                        templateID = node1.Value;
+                        templateID = templateAttr.Value;
                     }
-                    XmlNode xmlNode1 = clsXmlMainCatalog.Instance().Document;
-                    if (value.Length > 0)
+                    XmlNode segmentNode = clsXmlMainCatalog.Instance().Document;
+                    if (segmentXPath.Length > 0)
                     {
-                        xmlNode1 = xmlNode1.SelectSingleNode(value);
+                        segmentNode = segmentNode.SelectSingleNode(segmentXPath);
                     }
-                    var xText2 = xmlNode1.SelectSingleNode(s);
-                    if (xText2 == null)
+                    var deviceIDNode = segmentNode.SelectSingleNode(deviceXPath);
+                    if (deviceIDNode == null)
                     {
-                        s = s.Replace("deviceIDRef", "oldDeviceIDRef");
-                        xText2 = xmlNode1.SelectSingleNode(s);
-                        if (xText2 == null)
+                        deviceXPath = deviceXPath.Replace("deviceIDRef", "oldDeviceIDRef");
+                        deviceIDNode = segmentNode.SelectSingleNode(deviceXPath);
+                        if (deviceIDNode == null)
                         {
-                            var str5 = templateID.Length > 0 ? templateID : "GenericEndDevice";
-                            s = $".//DeviceGroupTree/DeviceID[@deviceIDRef = \"{str5}\"]";
-                            xText2 = xmlNode1.SelectSingleNode(s);
+                            var deviceID = templateID.Length > 0 ? templateID : "GenericEndDevice";
+                            deviceXPath = $".//DeviceGroupTree/DeviceID[@deviceIDRef = \"{deviceID}\"]";
+                            deviceIDNode = segmentNode.SelectSingleNode(deviceXPath);
                         }
                     }
-                    if (xText2 != null)
+                    if (deviceIDNode != null)
                     {
-                        Device = clsXmlMainCatalog.Instance().CreateDevice(xText2);
+                        Device = clsXmlMainCatalog.Instance().CreateDevice(deviceIDNode);
                         if (_device != null)
                         {
-                            clsSerialize.SerializeElement(false, xDoc, xText, "Data", _device);
+                            clsSerialize.SerializeElement(false, xDoc, child, "Data", _device);
                             if (cable != null && cable.Tag.Value.Length == 0)
                             {
                                 cable.Tag.Value = MakeCableTag(_device.Tag.Value);
