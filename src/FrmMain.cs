@@ -1263,17 +1263,17 @@ namespace SegPlan
 
 		#region private functions
 
-		private bool doEvaluateCommandLine(string[] strf)
+		private bool doEvaluateCommandLine(string[] args)
 		{
 			bool bLoadedDoc = false;
 
 			// Index 0 is the program path, so arguments start at 1. Arguments that are not
 			// existing files are ignored.
-			for (int i = 1; i < strf.GetLength(0); i++)
+			for (int i = 1; i < args.GetLength(0); i++)
 			{
-				if (File.Exists(strf[i]))
+				if (File.Exists(args[i]))
 				{
-					doLoadDoc(strf[i]);
+					doLoadDoc(args[i]);
 					bLoadedDoc = true;
 				}
 			}
@@ -1309,9 +1309,9 @@ namespace SegPlan
 			ContainerControl containerControl =(ContainerControl) _copyPasteObj;
 			if ((containerControl != null) && (containerControl.ParentForm != null))
 			{
-				string formState = containerControl.ParentForm.GetType().ToString ();
+				string parentTypeName = containerControl.ParentForm.GetType().ToString ();
 
-				if (!formState.EndsWith("Document.FrmDocument") && !formState.EndsWith("FrmMain"))
+				if (!parentTypeName.EndsWith("Document.FrmDocument") && !parentTypeName.EndsWith("FrmMain"))
 				{
 					bEnabled = false;
 				}
@@ -1324,9 +1324,9 @@ namespace SegPlan
 		{
 			if (_copyPasteObj != null)
 			{
-				string std = _copyPasteObj.GetType ().ToString ();
+				string typeName = _copyPasteObj.GetType ().ToString ();
 				// Compared by type name suffix rather than by type.
-				return std.EndsWith ("SegmentEditor.ctlSegmentEditor");
+				return typeName.EndsWith ("SegmentEditor.ctlSegmentEditor");
 			}
 
 			return false;
@@ -1915,21 +1915,21 @@ namespace SegPlan
 					// The extension is compared in upper case against resource strings. Any other
 					// extension only shows a warning and writes nothing.
 					string fileExtensionUpper = Path.GetExtension(_exportFileDialog.FileName).ToUpper();
-					Image inner = null;
+					Image image = null;
 					if (fileExtensionUpper == Strings.ExportEditorBitmap)
 					{
-						inner = docView.EditorView.SegmentEditor.GetBitmap();
-						inner.Save(_exportFileDialog.FileName, System.Drawing.Imaging.ImageFormat.Bmp);
+						image = docView.EditorView.SegmentEditor.GetBitmap();
+						image.Save(_exportFileDialog.FileName, System.Drawing.Imaging.ImageFormat.Bmp);
 					}
 					else if (fileExtensionUpper == Strings.ExportEditorJPEG)
 					{
-						inner = docView.EditorView.SegmentEditor.GetBitmap ();
-						inner.Save (_exportFileDialog.FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+						image = docView.EditorView.SegmentEditor.GetBitmap ();
+						image.Save (_exportFileDialog.FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
 					}
 					else if (fileExtensionUpper == Strings.ExportEditorWMF)
 					{
-						inner = docView.EditorView.SegmentEditor.GetMetafile ();
-						inner.Save (_exportFileDialog.FileName, System.Drawing.Imaging.ImageFormat.Wmf);
+						image = docView.EditorView.SegmentEditor.GetMetafile ();
+						image.Save (_exportFileDialog.FileName, System.Drawing.Imaging.ImageFormat.Wmf);
 					}
 					else
 					{
@@ -1941,7 +1941,7 @@ namespace SegPlan
 
                     // Only the image created in this call is disposed. It is null when the
                     // extension was rejected.
-                    inner?.Dispose();
+                    image?.Dispose();
                 }
 			}
 			catch (Exception)
@@ -2256,46 +2256,46 @@ namespace SegPlan
 		#region Zoom Menu
 		private void doZoomNormal()
 		{
-			ctlSegmentEditor connection = getActiveSegmentEditor();
-			if (connection != null)
+			ctlSegmentEditor editor = getActiveSegmentEditor();
+			if (editor != null)
 			{
-				connection.ZoomNoZoom();
+				editor.ZoomNoZoom();
 			}
 		}
 
 		private void doZoomAll()
 		{
-			ctlSegmentEditor connection = getActiveSegmentEditor();
-			if (connection != null)
+			ctlSegmentEditor editor = getActiveSegmentEditor();
+			if (editor != null)
 			{
-				connection.ZoomAll();
+				editor.ZoomAll();
 			}
 		}
 
 		private void doZoomIn ()
 		{
-			ctlSegmentEditor connection = getActiveSegmentEditor();
-			if (connection != null)
+			ctlSegmentEditor editor = getActiveSegmentEditor();
+			if (editor != null)
 			{
-				connection.ZoomIn ();
+				editor.ZoomIn ();
 			}
 		}
 
 		private void doZoomOut ()
 		{
-			ctlSegmentEditor connection = getActiveSegmentEditor();
-			if (connection != null)
+			ctlSegmentEditor editor = getActiveSegmentEditor();
+			if (editor != null)
 			{
-				connection.ZoomOut ();
+				editor.ZoomOut ();
 			}
 		}
 
 		private void doZoomOptimize()
 		{
-			ctlSegmentEditor connection = getActiveSegmentEditor();
-			if (connection != null)
+			ctlSegmentEditor editor = getActiveSegmentEditor();
+			if (editor != null)
 			{
-				connection.ZoomOptimize();
+				editor.ZoomOptimize();
 			}
 		}
 		#endregion
@@ -2390,10 +2390,10 @@ namespace SegPlan
 				Registry.CurrentUser.DeleteSubKeyTree (clsGlobals.Resources.RegistrySettingsKey + @"\Configuration");
 			}
 
-		    RegistryKey regKeym = Registry.CurrentUser.CreateSubKey (clsGlobals.Resources.RegistrySettingsKey);
+		    RegistryKey settingsKey = Registry.CurrentUser.CreateSubKey (clsGlobals.Resources.RegistrySettingsKey);
 		    // The document element is the Configuration root. This recreates the same subkey that
 		    // the read side opens through c_CFGRoot.
-		    regKey = regKeym.CreateSubKey (configuration.DocumentElement.Name);
+		    regKey = settingsKey.CreateSubKey (configuration.DocumentElement.Name);
             if (regKey != null)
             {
                 regKey.SetValue("", configuration.DocumentElement.Name);
@@ -2429,9 +2429,9 @@ namespace SegPlan
 			// order; Mono's registry lists them unsorted, so they are sorted here.
 			string[] subKeys = regKey.GetSubKeyNames ();
 			Array.Sort (subKeys);
-			foreach (string strAttr in subKeys)
+			foreach (string subKeyName in subKeys)
 			{
-				doReadSettingsFromRegistry (regKey.OpenSubKey (strAttr), xmlOut);
+				doReadSettingsFromRegistry (regKey.OpenSubKey (subKeyName), xmlOut);
 			}
 
 			xmlOut.WriteEndElement ();
@@ -2515,8 +2515,7 @@ namespace SegPlan
 		{
 			xmlOut.WriteStartElement (c_CFGRecentDocuments);
 			xmlOut.WriteAttributeString (c_CFGFormatVersion, "1");
-			// NOE is written as a fixed 8, matching c_recentDocsNum.
-			xmlOut.WriteAttributeString (c_CFGNOE, (8).ToString ());
+			xmlOut.WriteAttributeString (c_CFGNOE, c_recentDocsNum.ToString ());
 
 			// All slots are written, including empty ones. The reader skips them through its
 			// File.Exists check.
@@ -2557,12 +2556,12 @@ namespace SegPlan
 
 		private void doDeserializeSettings ()
 		{
-			MemoryStream docking = doReadSettingsFromRegistry ();
-			if (docking != null)
+			MemoryStream configuration = doReadSettingsFromRegistry ();
+			if (configuration != null)
 			{
 				try
 				{
-					XmlTextReader txtIn = new XmlTextReader (docking);
+					XmlTextReader txtIn = new XmlTextReader (configuration);
 					XmlDocument xmlDoc = new XmlDocument ();
 					xmlDoc.Load (txtIn);
 
@@ -2584,12 +2583,12 @@ namespace SegPlan
 				}
 				catch
 				{
-					docking.Flush ();
-					docking.Close ();
+					configuration.Flush ();
+					configuration.Close ();
 					return;
 				}
-				docking.Flush ();
-				docking.Close ();
+				configuration.Flush ();
+				configuration.Close ();
 			}
 
 			// Any toolbar not placed from saved settings is joined to row 2. Iterating in reverse

@@ -394,16 +394,16 @@ namespace SegPlan
 
             private static Font GetFont(System.Resources.ResourceManager resManager, string resourceString)
             {
-                string colorString = resManager.GetString(resourceString);
+                string fontString = resManager.GetString(resourceString);
                 TypeConverter c = TypeDescriptor.GetConverter(typeof(Font));
-                return (Font)c.ConvertFromInvariantString(colorString);
+                return (Font)c.ConvertFromInvariantString(fontString);
             }
 
             private static Point GetPoint(System.Resources.ResourceManager resManager, string resourceString)
             {
-                string colorString = resManager.GetString(resourceString);
+                string pointString = resManager.GetString(resourceString);
                 TypeConverter c = TypeDescriptor.GetConverter(typeof(Point));
-                return (Point)c.ConvertFromInvariantString(colorString);
+                return (Point)c.ConvertFromInvariantString(pointString);
             }
 
             private static bool GetBool(System.Resources.ResourceManager resManager, string resourceString)
