@@ -287,8 +287,8 @@ namespace SegPlan.Controls
 			{
 				//If rowIndex = CurrentRowIndex then we want to select and scroll grid to see entire entry
 				this._dataGrid.Select(this._dataGrid.CurrentRowIndex);
-				// Column 0 of the row holds the tag passed to the editor.
-				clsGlobals.CurrentEditDocument.EditorView.SegmentEditor.ActivateTag(((DataRowView)this._dataGrid.BindingContext[this._dataGrid.DataSource, this._dataGrid.DataMember].Current)[0].ToString());
+				// The tag column of the row holds the tag passed to the editor.
+				clsGlobals.CurrentEditDocument.EditorView.SegmentEditor.ActivateTag(((DataRowView)this._dataGrid.BindingContext[this._dataGrid.DataSource, this._dataGrid.DataMember].Current)[C_colTag].ToString());
 			}
 			this.Focus();
 

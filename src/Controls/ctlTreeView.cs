@@ -257,14 +257,14 @@ namespace SegPlan.Controls
 			_hoverNode = node;
 			if (_hoverNode != null && _hoverNode.Tag is XmlNode)
 			{
-				clsXmlDescription Text = new clsXmlDescription(_hoverNode.Tag as XmlNode);
-				_info.Title = Text.Text;
-				_info.Description = Text.Help;
-				if (!string.IsNullOrEmpty(Text.Manufacturer))
+				clsXmlDescription description = new clsXmlDescription(_hoverNode.Tag as XmlNode);
+				_info.Title = description.Text;
+				_info.Description = description.Help;
+				if (!string.IsNullOrEmpty(description.Manufacturer))
 				{
 					// The manufacturer, when present, is shown as the first line above the help
 					// text.
-					_info.Description = Text.Manufacturer + Environment.NewLine + _info.Description;
+					_info.Description = description.Manufacturer + Environment.NewLine + _info.Description;
 				}
 			}
 			else
