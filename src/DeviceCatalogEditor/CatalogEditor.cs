@@ -817,8 +817,8 @@ namespace SegPlan.DeviceCatalogEditor
 			{
 				// New end devices start from the main catalog's generic template. If it is
 				// missing, ImportNodeToCatalog receives null.
-				Xml.XmlNode mit = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectSingleNode("*/Devices/Device[@deviceIDKey='GenericEndDevice']");
-				Xml.XmlNode newDevice = CreateNewEndDevice("User field device", mit);
+				Xml.XmlNode templateNode = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectSingleNode("*/Devices/Device[@deviceIDKey='GenericEndDevice']");
+				Xml.XmlNode newDevice = CreateNewEndDevice("User field device", templateNode);
 
 				if(newDevice != null)
 					this.UpdateDevice(newDevice);
@@ -1106,8 +1106,8 @@ namespace SegPlan.DeviceCatalogEditor
 			_ctlTreeSegmentType.UserCheckBoxes = true;
 			// The nodes are moved out of the main catalog's tree into this control. The XmlNode
 			// tags are used later by MakeSegmentTypeXPath.
-			System.Windows.Forms.TreeNode mit = SegPlan.Data.clsXmlMainCatalog.Instance().GetFieldbusSelectionTree();
-			foreach (System.Windows.Forms.TreeNode tn in mit.Nodes)
+			System.Windows.Forms.TreeNode fieldbusRoot = SegPlan.Data.clsXmlMainCatalog.Instance().GetFieldbusSelectionTree();
+			foreach (System.Windows.Forms.TreeNode tn in fieldbusRoot.Nodes)
 				_ctlTreeSegmentType.DeviceTree.Nodes.Add(tn);
 
 			this.UpdateDevices();
@@ -1784,8 +1784,8 @@ namespace SegPlan.DeviceCatalogEditor
 			TreeNode selectedNode = _ctlTreeDevices.DeviceTree.SelectedNode;
 			if(selectedNode != null)
 			{
-				string filePath = SelectBitmap(DeviceCatalogEditor_Strings.ImageEditor_Title_Icon, enumBitmapSize.size26x26);
-				if(filePath.Length > 0)
+				string base64Bitmap = SelectBitmap(DeviceCatalogEditor_Strings.ImageEditor_Title_Icon, enumBitmapSize.size26x26);
+				if(base64Bitmap.Length > 0)
 				{
 					Xml.XmlNode deviceTreeIDNode = selectedNode.Tag as Xml.XmlNode;
 					// New IDs replace the old keys, so that cached images under the previous key
@@ -1795,7 +1795,7 @@ namespace SegPlan.DeviceCatalogEditor
 
 					Xml.XmlNode deviceNode = SegPlan.Data.clsXmlLoader.GetDeviceByDeviceID(deviceTreeIDNode);
 					Xml.XmlNode bitmapNode = SegPlan.Data.clsXmlLoader.GetBitmapNodeByDevice(deviceNode);
-					SetXmlNodeBitmap(bitmapNode, bitmapID, filePath);
+					SetXmlNodeBitmap(bitmapNode, bitmapID, base64Bitmap);
 					Xml.XmlNode graphicsNode = SegPlan.Data.clsXmlLoader.GetGraphicByDevice(deviceNode);
 					graphicsNode.Attributes.GetNamedItem("graphicIDKey").Value = graphicsID;
 					graphicsNode.Attributes.GetNamedItem("bmpIDRef").Value = bitmapID;
@@ -1822,8 +1822,8 @@ namespace SegPlan.DeviceCatalogEditor
 			TreeNode selectedNode = _ctlTreeDevices.DeviceTree.SelectedNode;
 			if(selectedNode != null)
 			{
-				string filePath = SelectBitmap(DeviceCatalogEditor_Strings.ImageEditor_Title_Icon, enumBitmapSize.size16x16);
-				if(filePath.Length > 0)
+				string base64Bitmap = SelectBitmap(DeviceCatalogEditor_Strings.ImageEditor_Title_Icon, enumBitmapSize.size16x16);
+				if(base64Bitmap.Length > 0)
 				{
 					Xml.XmlNode deviceTreeID = selectedNode.Tag as Xml.XmlNode;
 					string bitmapID = "Bitmap_" + System.Guid.NewGuid();
@@ -1837,8 +1837,7 @@ namespace SegPlan.DeviceCatalogEditor
 					Xml.XmlNode msBitmap = bitmapNode.SelectSingleNode("MSBitmap");
 					msBitmap.Attributes.GetNamedItem("name").Value = bitmapID;
 					// The MSBitmap child holds the Base64 text produced by CreateSizedBitmap.
-					// filePath here is that text, not a path.
-					msBitmap.ChildNodes[0].InnerText = filePath;
+					msBitmap.ChildNodes[0].InnerText = base64Bitmap;
 					Xml.XmlNode imgIndex = deviceTreeID.SelectSingleNode("ImageIndex");
 					// The new image list holds one bitmap, so the index is always 0.
 					imgIndex.Attributes.GetNamedItem("imgIdx").Value = "0";
@@ -2031,11 +2030,11 @@ namespace SegPlan.DeviceCatalogEditor
 			string strName = desc.Text;
 			string strManufacturer = desc.Manufacturer;
 
-			SegPlan.Data.clsParams params1 = new SegPlan.Data.clsParams();
+			SegPlan.Data.clsParams descriptionParams = new SegPlan.Data.clsParams();
 
-		    string strXPath1 = string.Format(@"*/Descriptions/Description[@descIDKey = ""{0}""]", c_strDeviceName);
+		    string xpath = string.Format(@"*/Descriptions/Description[@descIDKey = ""{0}""]", c_strDeviceName);
             Xml.XmlNode nodeDescription;
- 		    nodeDescription = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectSingleNode(strXPath1);
+ 		    nodeDescription = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectSingleNode(xpath);
 			// Each description parameter is added only if the main catalog contains its label
 			// entry. This means the panel can show fewer than the three fields.
 			if (nodeDescription != null)
@@ -2046,11 +2045,11 @@ namespace SegPlan.DeviceCatalogEditor
                 textParam.setName("text");
 				textParam.StrValue = strName;
 				textParam.setDescription(new SegPlan.Data.clsXmlDescription(nodeDescription));
-				params1.Add(textParam);
+				descriptionParams.Add(textParam);
 			}
 
-			strXPath1 = string.Format(@"*/Descriptions/Description[@descIDKey = ""{0}""]", c_strDeviceManufacturer);
-			nodeDescription = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectSingleNode(strXPath1);
+			xpath = string.Format(@"*/Descriptions/Description[@descIDKey = ""{0}""]", c_strDeviceManufacturer);
+			nodeDescription = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectSingleNode(xpath);
 			if (nodeDescription != null)
 			{
 				SegPlan.Data.clsParamString textParam = new SegPlan.Data.clsParamString();
@@ -2059,11 +2058,11 @@ namespace SegPlan.DeviceCatalogEditor
 				textParam.setName("manufacturer");
 				textParam.StrValue = strManufacturer;
 				textParam.setDescription(new SegPlan.Data.clsXmlDescription(nodeDescription));
-				params1.Add(textParam);
+				descriptionParams.Add(textParam);
 			}
 
-			strXPath1 = string.Format(@"*/Descriptions/Description[@descIDKey = ""{0}""]", c_strDeviceDescription);
-			nodeDescription = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectSingleNode(strXPath1);
+			xpath = string.Format(@"*/Descriptions/Description[@descIDKey = ""{0}""]", c_strDeviceDescription);
+			nodeDescription = SegPlan.Data.clsXmlMainCatalog.Instance().Document.SelectSingleNode(xpath);
 			if (nodeDescription != null)
 			{
 				SegPlan.Data.clsParamString textParam = new SegPlan.Data.clsParamString();
@@ -2072,9 +2071,9 @@ namespace SegPlan.DeviceCatalogEditor
 				textParam.setName("help");
 				textParam.StrValue = strDescription;
 				textParam.setDescription(new SegPlan.Data.clsXmlDescription(nodeDescription));
-				params1.Add(textParam);
+				descriptionParams.Add(textParam);
 			}
-			return params1;
+			return descriptionParams;
 		}
 
 		/// <summary>

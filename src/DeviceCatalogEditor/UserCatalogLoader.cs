@@ -287,10 +287,10 @@ namespace SegPlan.DeviceCatalogEditor
                     xmlDoc.SelectNodes(@"*/DeviceTreeRoot/DeviceID[@templateIDRef='GenericCable']/ImageIndex");
 
                 //////image list....(the user catalog Cable entry)
-                foreach (XmlNode nodeDeviceID in xmlNodeDeviceIDsOfUserCable)
+                foreach (XmlNode imageIndexNode in xmlNodeDeviceIDsOfUserCable)
                 {
-                    nodeDeviceID.Attributes.GetNamedItem(C_imgListIDRef).Value = "imgListUserCable";
-                    nodeDeviceID.Attributes.GetNamedItem(C_imgIdx).Value = "0";
+                    imageIndexNode.Attributes.GetNamedItem(C_imgListIDRef).Value = "imgListUserCable";
+                    imageIndexNode.Attributes.GetNamedItem(C_imgIdx).Value = "0";
                 }
 
 
@@ -433,11 +433,11 @@ namespace SegPlan.DeviceCatalogEditor
                 importNode = clsXmlLoader.GetImglistByDeviceID(nodeDeviceID);
                 // The image list refers to its bitmap through bmpIDRef. That bitmap is looked up
                 // in the source document, not in this one.
-                XmlNode xmlNode = importNode.Attributes.GetNamedItem(C_bmpIDRef);
-                string xPath1 = string.Format(C_XPathBitmapIDKey, xmlNode.Value);
-                XmlNode importNode1 = importNode.OwnerDocument.SelectSingleNode(xPath1);
-                importNode1 = ImportNodeToCatalog(importNode1);
-                clsXmlLoader.AppendNode("*/Bitmaps", importNode1);
+                XmlNode bmpIDRefAttr = importNode.Attributes.GetNamedItem(C_bmpIDRef);
+                string bitmapXPath = string.Format(C_XPathBitmapIDKey, bmpIDRefAttr.Value);
+                XmlNode bitmapNode = importNode.OwnerDocument.SelectSingleNode(bitmapXPath);
+                bitmapNode = ImportNodeToCatalog(bitmapNode);
+                clsXmlLoader.AppendNode("*/Bitmaps", bitmapNode);
                 SaveImageList(importNode);
             }
         }

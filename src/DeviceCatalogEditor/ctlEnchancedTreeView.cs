@@ -215,16 +215,15 @@ namespace SegPlan.DeviceCatalogEditor
 			}
 			else	// Inner node
 			{
-				int iCheckCnt = 0;
-				int iPartCnt = 0;
-				// iCheckCnt counts empty icons and iPartCnt counts checked ones; gray children
-				// count toward neither, so a parent with any gray child stays gray.
+				int emptyCount = 0;
+				int checkedCount = 0;
+				// Gray children count toward neither, so a parent with any gray child stays gray.
 				foreach( TreeNode child in node.Nodes )
 				{
 					if( child.ImageIndex == c_idxEmpty )
-						iCheckCnt++;
+						emptyCount++;
 					if( child.ImageIndex == c_idxChecked )
-						iPartCnt++;
+						checkedCount++;
 				}
 
 				node.ImageIndex = c_idxGray;
@@ -232,12 +231,12 @@ namespace SegPlan.DeviceCatalogEditor
 				// All children checked gives checked, all empty gives empty, any mix gives gray;
 				// with no children both tests would pass, but that case is handled as an end node
 				// above.
-				if( iPartCnt == node.Nodes.Count )
+				if( checkedCount == node.Nodes.Count )
 				{
 					node.ImageIndex = c_idxChecked;
 					node.SelectedImageIndex = c_idxChecked;
 				}
-				if( iCheckCnt == node.Nodes.Count )
+				if( emptyCount == node.Nodes.Count )
 				{
 					node.ImageIndex = c_idxEmpty;
 					node.SelectedImageIndex = c_idxEmpty;
@@ -321,7 +320,7 @@ namespace SegPlan.DeviceCatalogEditor
 		public string GetRepeatName(string strName)
 		{
 			int i=0;
-			ArrayList AlNum = new ArrayList();
+			ArrayList suffixNumbers = new ArrayList();
 			string strPattern="(.+) \\((\\d+)\\)";
 			bool bRepeteadName=false;
 			string strNameTmp = strName;
@@ -336,25 +335,25 @@ namespace SegPlan.DeviceCatalogEditor
 				if(objMatch.Groups.Count>=3)
 				{
 					i = Convert.ToInt32(objMatch.Groups[2].Value);
-					string s=objMatch.Groups[1].Value;
+					string baseName=objMatch.Groups[1].Value;
 					// Matches the base itself or a numbered name built on that base, so only
 					// suffixes of the requested name's base are collected.
-					if((strName == s || strName.StartsWith(s + " (")) &&!(AlNum.Contains(i)))
+					if((strName == baseName || strName.StartsWith(baseName + " (")) &&!(suffixNumbers.Contains(i)))
 					{
-						AlNum.Add(i);
-						strNameTmp = s;
+						suffixNumbers.Add(i);
+						strNameTmp = baseName;
 					}						
 				}
 				if(curNode.Text == strName)
 					bRepeteadName = true;
 			}
 			if(!bRepeteadName) return strName;
-			AlNum.Sort();
-			if(AlNum.Count>0)
-				strName = strNameTmp + " ("  + Convert.ToString(Convert.ToInt32(AlNum[AlNum.Count-1])+1) + ")";
+			suffixNumbers.Sort();
+			if(suffixNumbers.Count>0)
+				strName = strNameTmp + " ("  + Convert.ToString(Convert.ToInt32(suffixNumbers[suffixNumbers.Count-1])+1) + ")";
 			else
 				strName += " (1)";
-			AlNum.Clear();
+			suffixNumbers.Clear();
 
 			return strName;
 		}

@@ -38,7 +38,7 @@ namespace SegPlan.DeviceCatalogEditor
             this._ctlTreeImportNew.DeviceTree.ShowRootLines = false;
             // Puts the splitter at one fifth of the tree's height, for example 65 for a height of
             // 326.
-            this._ctlTreeImportNew.SplitterPos = System.Convert.ToInt32(((double) this._ctlTreeImportNew.Height) * 0.2);
+            this._ctlTreeImportNew.SplitterPos = System.Convert.ToInt32(this._ctlTreeImportNew.Height * 0.2);
         }
 
         private void _btnCancel_Click(object sender, EventArgs e)
