@@ -84,7 +84,7 @@ namespace SegPlan.Checker
                 _result = true;
                 if (_commMembers > _CommMembersMax)
                 {
-                    _commMembersError = new clsXmlErrorDesc((clsXmlErrorDesc)clsGlobals.ErrorDescs["errTooManyCommMembers"]);
+                    _commMembersError = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errTooManyCommMembers"]);
                     _commMembersError.Description.Text = _checkerPrefix + _commMembersError.Description.Text;
                     // The Help text is a format string whose {0} receives the limit, for example
                     // 32.
@@ -94,7 +94,7 @@ namespace SegPlan.Checker
                 }
                 if (_maxLength > _CableLengthMax)
                 {
-                    _commCableToLong = new clsXmlErrorDesc((clsXmlErrorDesc)clsGlobals.ErrorDescs["errMaxCableLength"]);
+                    _commCableToLong = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errMaxCableLength"]);
                     _commCableToLong.Description.Text = _checkerPrefix + _commCableToLong.Description.Text; 
                     // The limit is joined with the unit, for example 1900 + "m" gives "1900m".
                     _commCableToLong.Description.Help = string.Format(_commCableToLong.Description.Help, _CableLengthMax + _LengthUnit);
@@ -125,7 +125,7 @@ namespace SegPlan.Checker
                     // it alone never fails the checker.
                     if (_trunkLength > maxTrunkCableLengthForFiber)
                     {
-                        _commTrunkCableToLong = new clsXmlErrorDesc((clsXmlErrorDesc)clsGlobals.ErrorDescs["errDartTrunkMaxCableLength"]);
+                        _commTrunkCableToLong = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errDartTrunkMaxCableLength"]);
 
                         _commTrunkCableToLong.Description.Help = string.Format(_commTrunkCableToLong.Description.Help, maxTrunkCableLengthForFiber + _LengthUnit);
                         _root.IterateThroughAllSubObjects(SetTrunkCableLengthError, maxTrunkCableLengthForFiber);
@@ -142,7 +142,7 @@ namespace SegPlan.Checker
                         {
                             if (item.Cable.LengthValue > _SpliceLengthMax)
                             {
-                                clsXmlErrorDesc cableError = new clsXmlErrorDesc((clsXmlErrorDesc)clsGlobals.ErrorDescs["errSpliceLength"]);
+                                clsXmlErrorDesc cableError = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errSpliceLength"]);
                                 cableError.Description.Help = string.Format(cableError.Description.Help, _SpliceLengthMax + _LengthUnit);
                                 cableError.Description.Text = _checkerPrefix + cableError.Description.Text;
                                 item.Cable.Errors.Add(cableError);
@@ -259,8 +259,8 @@ namespace SegPlan.Checker
                 if (obj.Device.Type == enumDeviceType.dtMaster)
                 {
                     clsDevMaster master = (clsDevMaster)obj.Device;
-                    // For a redundant connection the cable length is counted twice, because line
-                    // 232 adds it again.
+                    // For a redundant connection the cable length is counted twice, because it is
+                    // added again below.
                     if (master.RedundantConnectionFlag)
                     {
                         _maxLength += obj.Cable.LengthValue;
@@ -355,17 +355,17 @@ namespace SegPlan.Checker
                                 if (walk.Device.Type == enumDeviceType.dtFieldBusBarrier)
                                 {
                                     // kein Barriere auf geschützter Spur
-                                    clsXmlErrorDesc error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errFBBAtProtSpur"]);
-                                    error1.Description.Text = _checkerPrefix + error1.Description.Text;
-                                    walk.Device.Errors.Add(error1);
+                                    clsXmlErrorDesc error = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errFBBAtProtSpur"]);
+                                    error.Description.Text = _checkerPrefix + error.Description.Text;
+                                    walk.Device.Errors.Add(error);
                                     _result = false;
                                 }
                                 if (walk.Device.Type == enumDeviceType.dtJunctionBox)
                                 {
                                     // //  ProfiDart-Spur darf nur eimal isoliert werden
-                                    clsXmlErrorDesc error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errSegProtAtProtSpur"]);
-                                    error1.Description.Text = _checkerPrefix + error1.Description.Text;
-                                    walk.Device.Errors.Add(error1);
+                                    clsXmlErrorDesc error = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errSegProtAtProtSpur"]);
+                                    error.Description.Text = _checkerPrefix + error.Description.Text;
+                                    walk.Device.Errors.Add(error);
                                     _result = false;
                                 }
                                 // Tests the overall _result, so any earlier failure also stops the
@@ -391,14 +391,14 @@ namespace SegPlan.Checker
                         }
                         foreach (clsStdDevice jb in _jbs)
                         {
-                            clsXmlErrorDesc error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errJBAtProtSpur"]);
+                            clsXmlErrorDesc error = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errJBAtProtSpur"]);
                             if (jb.IsDartDevice())
                             {
                                 //  ProfiDart-Spur darf nur eimal isoliert werden
-                                error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errSegProtAtProtSpur"]);
+                                error = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errSegProtAtProtSpur"]);
                             }
-                            error1.Description.Text = _checkerPrefix + error1.Description.Text;
-                            jb.Errors.Add(error1);
+                            error.Description.Text = _checkerPrefix + error.Description.Text;
+                            jb.Errors.Add(error);
                             _result = false;
                         }
                         if (!_result) return false;
@@ -416,15 +416,15 @@ namespace SegPlan.Checker
                                 panicArray.Add(walk.Device);
                         }
                         else
-                            panicArray.Clear();  // Bugfix 5061
+                            panicArray.Clear();
                     }
                     if (panicArray.Count > 1)
                     {
-                        clsXmlErrorDesc error1 = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errNestedTrunkBranch"]);
-                        error1.Description.Text = _checkerPrefix + error1.Description.Text;
+                        clsXmlErrorDesc error = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errNestedTrunkBranch"]);
+                        error.Description.Text = _checkerPrefix + error.Description.Text;
                         foreach (clsStdDevice dev in panicArray)
                         {
-                            dev.Errors.Add(error1);
+                            dev.Errors.Add(error);
                             _result = false;
                         }
                         if (!_result) return false;
@@ -528,8 +528,8 @@ namespace SegPlan.Checker
         {
             if (obj.Device is clsDevFieldBusBarrier || obj.Device is clsDevJunctionBox)
             {
-                if (!_jbs.Contains((clsStdDevice)obj.Device))
-                    _jbs.Add((clsStdDevice)obj.Device);
+                if (!_jbs.Contains(obj.Device))
+                    _jbs.Add(obj.Device);
             }
             return true;
         }

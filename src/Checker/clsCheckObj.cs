@@ -50,20 +50,20 @@ namespace SegPlan.Checker
                 _outs.Add(new clsCheckObj(Segment[SegEl.OutputKey], Segment, this, SegEl, _device.GraphicInfo.OutCon));
             }
             // Spur keys may be empty strings for unused connectors; the index still advances so
-            // SpurCon[number] stays aligned with the spur slot.
-            var number = 0;
+            // SpurCon[spurIndex] stays aligned with the spur slot.
+            var spurIndex = 0;
             do
             {
-                if (number >= SegEl.SpurKeysCount)
+                if (spurIndex >= SegEl.SpurKeysCount)
                 {
                     break;
                 }
-                string item = SegEl.GetSpurKey(number);
-                if (item.Length > 0)
+                string spurKey = SegEl.GetSpurKey(spurIndex);
+                if (spurKey.Length > 0)
                 {
-                    _spurs.Add(new clsCheckObj(Segment[item], Segment, this, SegEl, _device.GraphicInfo.SpurCon[number]));
+                    _spurs.Add(new clsCheckObj(Segment[spurKey], Segment, this, SegEl, _device.GraphicInfo.SpurCon[spurIndex]));
                 }
-                number++;
+                spurIndex++;
             }
             while (true);
         }
@@ -109,20 +109,20 @@ namespace SegPlan.Checker
                 }
             }
             int count = SegEl.SpurKeysCount;
-            for (var num = 0; num < count; num++)
+            for (var spurIndex = 0; spurIndex < count; spurIndex++)
             {
-                if (SegEl.GetSpurKey(num).Length > 0)
+                if (SegEl.GetSpurKey(spurIndex).Length > 0)
                 {
-                    if (SegEl.GetSpurKey(num) != InputDev.Key)
+                    if (SegEl.GetSpurKey(spurIndex) != InputDev.Key)
                     {
-                        _spurs.Add(new clsCheckObj(Segment[SegEl.GetSpurKey(num)], Segment, this, SegEl, _device.GraphicInfo.SpurCon[num]));
+                        _spurs.Add(new clsCheckObj(Segment[SegEl.GetSpurKey(spurIndex)], Segment, this, SegEl, _device.GraphicInfo.SpurCon[spurIndex]));
                     }
                     else
                     {
                         // Entered through a spur. If the parent itself has an input, a spur is
                         // feeding a non-root device, which is an error. If the parent is the root
                         // and also has an output, the power supply is placed wrongly.
-                        _inputConnector = _device.GraphicInfo.SpurCon[num];
+                        _inputConnector = _device.GraphicInfo.SpurCon[spurIndex];
                         if (InputDev.In != null)
                         {
                             _device.Errors.Add(clsGlobals.ErrorDescs["errNoSpurInput"]);

@@ -202,7 +202,6 @@ namespace SegPlan.Checker {
                             clsGlobals.ErrorDescs["errSpliceLength"]);
                         // For example, a limit of 30 and the unit "m" give "30m".
                         errDesc.Description.Help = string.Format(errDesc.Description.Help, _spliceLengthMax + _lengthUnit);
-                        errDesc.Description.Text = errDesc.Description.Text;
                         foreach (clsDevCable cable in cables) {
                             cable.Errors.Add(errDesc);
                         }

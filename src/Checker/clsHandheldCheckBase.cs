@@ -141,19 +141,19 @@ namespace SegPlan.Checker
         {
             clsPowerDistributionData pdd = obj.DeviceData;
             double d;
-            string s1;
-            string s2;
+            string limitText;
+            string actualText;
             if (pdd != null && pdd.InputVoltageMust > pdd.InputVoltageIs)
             {
                 d = pdd.InputVoltageMust;
-                s1 = d.ToString("0.000");
+                limitText = d.ToString("0.000");
                 d = pdd.InputVoltageIs;
-                s2 = d.ToString("0.000");
+                actualText = d.ToString("0.000");
                 clsXmlErrorDesc err = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errVoltageToLow"]);
                 err.Description.Text = GetReport_HandheldErrorExtension() + err.Description.Text;
                 // The help text takes {0} = actual value and {1} = required value, both in volts
                 // with three decimals.
-                err.Description.Help = string.Format(err.Description.Help, s2, s1);
+                err.Description.Help = string.Format(err.Description.Help, actualText, limitText);
                 obj.Device.Errors.Add(err);
                 if (_chkResult < enumCheckerResult.crFailed)
                     _chkResult = enumCheckerResult.crFailed;
@@ -165,13 +165,13 @@ namespace SegPlan.Checker
             {
                 clsXmlErrorDesc err = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errCurrentToHigh"]);
                 d = ps.MinOuputCurrentValue*c_currFact;
-                s1 = d.ToString(c_CFormat);
+                limitText = d.ToString(c_CFormat);
                 d = pdd.InputCurrentIs*c_currFact;
-                s2 = d.ToString(c_CFormat);
+                actualText = d.ToString(c_CFormat);
                 err.Description.Text = GetReport_HandheldErrorExtension() + err.Description.Text;
                 // {0} is the drawn current and {1} is the supply's minimum output current, both in
                 // mA with one decimal.
-                err.Description.Help = string.Format(err.Description.Help, s2, s1);
+                err.Description.Help = string.Format(err.Description.Help, actualText, limitText);
                 ps.Errors.Add(err);
                 if (_chkResult < enumCheckerResult.crFailed)
                     _chkResult = enumCheckerResult.crFailed;

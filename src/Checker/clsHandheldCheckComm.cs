@@ -56,7 +56,7 @@ namespace SegPlan.Checker
 			handheldWhereParameter[2]="HandheldCheckerHost";
 			foreach(string handheldParameter in handheldWhereParameter)
 			{
-				clsStdParameter param = _checkerData.ProjectParams[handheldParameter] as clsStdParameter;
+				clsStdParameter param = _checkerData.ProjectParams[handheldParameter];
 				if(param != null && param is clsParamBool)
 				{
 					isEnabled |= (param as clsParamBool).Value;

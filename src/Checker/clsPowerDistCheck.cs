@@ -141,8 +141,7 @@ namespace SegPlan.Checker
                 }
                 // Effective output voltage is V - R·I - drop. For example, 24 V - 2 Ω·0.5 A - 0.3
                 // V = 22.7 V.
-                double dVal3 = dataP.InputVoltageIs - dataP.SeriesResistance * dataP.InputCurrentIs - dataP.VoltageDrop;
-                _lowestVoltage.ValuePlain = dVal3;
+                _lowestVoltage.ValuePlain = dataP.InputVoltageIs - dataP.SeriesResistance * dataP.InputCurrentIs - dataP.VoltageDrop;
             }
 
             // Report order: header, table rows, collected error lines, exactness note, summary,
@@ -157,11 +156,11 @@ namespace SegPlan.Checker
             // returns.
             if (_chkPowerDistIs != null && _chkPowerDistIs.FBDetected)
             {
-                double val2 = _chkPowerDistIs.DeltaCurrent * c_currFact;
-                string str2 = Resources.Report.RTF_stdBody;
-                str2 = str2.Replace("$(stdBody)", Resources.Report.PDCheckerExactness);
-                str2 = string.Format(str2, _chkPowerDistIs.Cycles, val2.ToString(c_VFormat));
-                _rtfReport += str2;
+                double deltaCurrent = _chkPowerDistIs.DeltaCurrent * c_currFact;
+                string exactnessText = Resources.Report.RTF_stdBody;
+                exactnessText = exactnessText.Replace("$(stdBody)", Resources.Report.PDCheckerExactness);
+                exactnessText = string.Format(exactnessText, _chkPowerDistIs.Cycles, deltaCurrent.ToString(c_VFormat));
+                _rtfReport += exactnessText;
             }
             string sTemp = Resources.Report.RTF_tableSubHeader;
             // Ends the current RTF paragraph and adds an empty one before the summary.

@@ -78,7 +78,7 @@ namespace SegPlan.Checker
                     _result = true;
 
                     //Выполнить проверку:
-                    clsPowerDistributionData RootData = (clsPowerDistributionData)_root.DeviceData;
+                    clsPowerDistributionData RootData = _root.DeviceData;
                     _powerSup = _root;
 
                     do
@@ -190,7 +190,7 @@ namespace SegPlan.Checker
             // the currents of the previous pass.
             double outsCurrent = 0, spursCurrent = 0, sumSpursHostCurrent = 0;
 
-            clsPowerDistributionData ObjData = (clsPowerDistributionData)obj.DeviceData;
+            clsPowerDistributionData ObjData = obj.DeviceData;
             clsPowerDistributionCableData CableData = obj.CableData;
 
             //Контроль нулевых указателей:

@@ -120,7 +120,7 @@ namespace SegPlan.Checker
             cableData.InputVoltageMust = rOhm * deviceData.InputCurrentMust + deviceData.InputVoltageMust;
             cableData.SeriesResistance = rOhm;
 
-            // STNDAR-153: Do not supply with half current if the redundance is a device requirement
+            // Do not supply with half current if the redundance is a device requirement
             if (obj.Device.Type == enumDeviceType.dtMaster && ((clsDevMaster)obj.Device).RedundantConnectionFlag)
             {
                 // Only the stored series resistance is halved for a redundantly connected master;

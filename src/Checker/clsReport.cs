@@ -553,10 +553,10 @@ namespace SegPlan.Checker
                 string headerText = RtfFilter(Report.CableParameters);
                 // Obj2 is dereferenced without a check, so callers must pass a non-null Obj2
                 // whenever Obj has a cable.
-                string s = Obj2.Device != null ? Obj2.Device.Tag.Value : Obj2.Key;
-                string s2 = Obj.Device != null ? Obj.Device.Tag.Value : Obj.Key;
+                string fromName = Obj2.Device != null ? Obj2.Device.Tag.Value : Obj2.Key;
+                string toName = Obj.Device != null ? Obj.Device.Tag.Value : Obj.Key;
                 result = result +
-                         template.Replace(C_Var_TableSubHeader, headerText + ": " + s + "-" + s2);
+                         template.Replace(C_Var_TableSubHeader, headerText + ": " + fromName + "-" + toName);
                 template = Report.RTF_property;
 
                 foreach (clsStdParameter param in Obj.Cable.DeviceData)

@@ -120,9 +120,9 @@ namespace SegPlan.Checker
             this._globalerrors = CheckerData.GlobalErrors;
             // The first fieldbus-type parameter wins. With none, _rootXmlNode keeps its earlier
             // value.
-            foreach (clsStdParameter param2 in CheckerData.ProjectParams)
+            foreach (clsStdParameter projectParam in CheckerData.ProjectParams)
             {
-                param = param2 as clsParamFBType;
+                param = projectParam as clsParamFBType;
                 if (param != null)
                 {
                     break;
@@ -141,16 +141,16 @@ namespace SegPlan.Checker
             {
                 // A cable or device is unsupported by this fieldbus type when its XPath finds no
                 // node.
-                XmlNode node = this._rootXmlNode.SelectSingleNode(obj.Cable.DeviceXPath);
-                if (node == null)
+                XmlNode cableNode = this._rootXmlNode.SelectSingleNode(obj.Cable.DeviceXPath);
+                if (cableNode == null)
                 {
                     this.doSetError(obj, "errWrongCableType");
                 }
             }
             if (obj.Device != null)
             {
-                XmlNode node2 = this._rootXmlNode.SelectSingleNode(obj.Device.DeviceXPath);
-                if (node2 == null)
+                XmlNode deviceNode = this._rootXmlNode.SelectSingleNode(obj.Device.DeviceXPath);
+                if (deviceNode == null)
                 {
                     this.doSetError(obj, "errWrongDeviceType");
                 }
@@ -170,17 +170,17 @@ namespace SegPlan.Checker
                         doSetError(obj, "errDartWrongDevice");                    
                     }
                 }
-                // flag must keep the master state until the count below. For power supplies it is
+                // countsAsMaster must keep the master state until the count below. For power supplies it is
                 // replaced by the integrated-master setting.
-                bool flag = obj.Device.Type == SegPlan.Data.enumDeviceType.dtMaster;
-                if (flag && ((SegPlan.Data.clsDevMaster)(obj.Device)).Redundant)
+                bool countsAsMaster = obj.Device.Type == SegPlan.Data.enumDeviceType.dtMaster;
+                if (countsAsMaster && ((SegPlan.Data.clsDevMaster)(obj.Device)).Redundant)
                 {
                     this._cmaster++;
                 }
                 if (obj.Device.Type == enumDeviceType.dtPowerSupply)
                 {
-                    flag = ((clsDevPowerSupply) obj.Device).IntegratedMaster.Value;
-                    if (flag && (((clsDevPowerSupply) obj.Device).RedundantMaster))
+                    countsAsMaster = ((clsDevPowerSupply) obj.Device).IntegratedMaster.Value;
+                    if (countsAsMaster && (((clsDevPowerSupply) obj.Device).RedundantMaster))
                     {
                         this._cmaster++;
                     }
@@ -193,7 +193,7 @@ namespace SegPlan.Checker
                     this._cterminator++;
                     this._terminator.Add(obj);
                 }
-                if (flag)
+                if (countsAsMaster)
                 {
                     this._cmaster++;
                     this._master.Add(obj);
