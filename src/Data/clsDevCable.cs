@@ -16,7 +16,7 @@ namespace SegPlan.Data
 	public sealed class clsDevCable : clsStdDevice
 	{
 		private const double c_CopperCoeff = 0.0039;
-		private const double c_dbl20 = 20.0;
+		private const double c_ReferenceTemperature = 20.0;
 		private const string c_A = "A";
 		private const string c_B = "B";
 
@@ -163,7 +163,7 @@ namespace SegPlan.Data
 			// length. Example: 0.044 ohm/m at 60 °C with coefficient 0.0039 gives 0.044 * 1.156 =
 			// 0.0509 ohm/m, so 100 m give about 5.09 ohm. Throws if LineResistance is missing,
 			// unlike LineResistanceValue.
-			return LineResistance.ValueScaled * (1 + tempCoeff * (temperature - c_dbl20)) * LengthValue;
+			return LineResistance.ValueScaled * (1 + tempCoeff * (temperature - c_ReferenceTemperature)) * LengthValue;
 		}
 
 		public bool TrunkLine
@@ -217,31 +217,31 @@ namespace SegPlan.Data
 			_cableMainType = aCable._cableMainType;
 			setDeviceCategory(aCable.DeviceCategory);
 			// update parameter
-			foreach (clsStdParameter param1 in _instanceDescription)
+			foreach (clsStdParameter instanceParam in _instanceDescription)
 			{
-				if (aCable._instanceDescription.Contains(param1.Name))
+				if (aCable._instanceDescription.Contains(instanceParam.Name))
 				{
-					var aValue = aCable._instanceDescription[param1.Name];
+					var aValue = aCable._instanceDescription[instanceParam.Name];
 					// The user's text is kept and restored after re-initialisation, so only
 					// constant parameters take the template value.
-					string aText = param1.StrValue;
-					param1.InitializeFromParameter(aValue);
-					if (!param1.IsConst)
+					string aText = instanceParam.StrValue;
+					instanceParam.InitializeFromParameter(aValue);
+					if (!instanceParam.IsConst)
 					{
-						param1.StrValue = aText;
+						instanceParam.StrValue = aText;
 					}
 				}
 			}
-			foreach (clsStdParameter param2 in _deviceData)
+			foreach (clsStdParameter dataParam in _deviceData)
 			{
-				if (aCable._deviceData.Contains(param2.Name))
+				if (aCable._deviceData.Contains(dataParam.Name))
 				{
-					var aValue = aCable._deviceData[param2.Name];
-					string aText = param2.StrValue;
-					param2.InitializeFromParameter(aValue);
-					if (!param2.IsConst)
+					var aValue = aCable._deviceData[dataParam.Name];
+					string aText = dataParam.StrValue;
+					dataParam.InitializeFromParameter(aValue);
+					if (!dataParam.IsConst)
 					{
-						param2.StrValue = aText;
+						dataParam.StrValue = aText;
 					}
 				}
 			}

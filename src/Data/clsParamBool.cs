@@ -21,8 +21,8 @@ namespace SegPlan.Data
         /// </summary>
         public clsParamBool(XmlNode node) : base(node)
         {
-            var xmlNode = node.Attributes.GetNamedItem("value");
-            _value = xmlNode != null && XmlConvert.ToBoolean(xmlNode.Value);
+            var valueAttr = node.Attributes.GetNamedItem("value");
+            _value = valueAttr != null && XmlConvert.ToBoolean(valueAttr.Value);
         }
 
         protected override enumParameterType Type => enumParameterType.ptBool;
@@ -47,9 +47,7 @@ namespace SegPlan.Data
 
         public override string StrValue {
             get {
-                string str;
-                str = !_value ? "Off" : "On";
-                return str;
+                return !_value ? "Off" : "On";
             }
 
             // Accepts true/false/on/off in any case and with surrounding spaces. These branches
@@ -84,9 +82,9 @@ namespace SegPlan.Data
 
         public override clsPropertyEditorElement CreatePropertyEditor()
         {
-            clsPropertyEditorElement clsPropertyEditorElement = new ctlCheckBoxParam(this);
-            _assignedControls.Add(clsPropertyEditorElement);
-            return clsPropertyEditorElement;
+            clsPropertyEditorElement editor = new ctlCheckBoxParam(this);
+            _assignedControls.Add(editor);
+            return editor;
         }
 
         public override bool InitializeFromParameter(clsStdParameter param)
@@ -95,20 +93,20 @@ namespace SegPlan.Data
             {
                 return false;
             }
-            if (!(param is clsParamBool clsParamBool))
+            if (!(param is clsParamBool boolParam))
             {
                 return false;
             }
             // The value is assigned directly and the event fires even when the value is unchanged.
-            _value = clsParamBool._value;
+            _value = boolParam._value;
             fireChangedEvents();
             return true;
         }
 
         public override bool XMLSerialize(bool bWrite, XmlDocument xDoc, XmlElement XElement)
         {
-            var num = 0;
-            clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref num);
+            var version = _serializeVers;
+            clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref version);
             clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Value", ref _value);
             return true;
         }

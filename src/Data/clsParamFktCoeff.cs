@@ -174,13 +174,13 @@ namespace SegPlan.Data
             // For example, x = 0, 0.1, 0.2 and cSpur = 0.15 give i = 2 and iP = 1, and each
             // coefficient is taken halfway between rows 1 and 2.
             double dx = cSpur - _x[iP];
-            double m_6 = _a[iP] + ((dx * (_a[i] - _a[iP])) / (_x[i] - _x[iP]));
-            double m_0 = _b[iP] + ((dx * (_b[i] - _b[iP])) / (_x[i] - _x[iP]));
-            double m_1 = _c[iP] + ((dx * (_c[i] - _c[iP])) / (_x[i] - _x[iP]));
-            double m_2 = _d[iP] + ((dx * (_d[i] - _d[iP])) / (_x[i] - _x[iP]));
+            double a = _a[iP] + ((dx * (_a[i] - _a[iP])) / (_x[i] - _x[iP]));
+            double b = _b[iP] + ((dx * (_b[i] - _b[iP])) / (_x[i] - _x[iP]));
+            double c = _c[iP] + ((dx * (_c[i] - _c[iP])) / (_x[i] - _x[iP]));
+            double d = _d[iP] + ((dx * (_d[i] - _d[iP])) / (_x[i] - _x[iP]));
             // Horner form of a*u^3 + b*u^2 + c*u + d. With a = 1, b = c = d = 0 and uTrunk = 2 it
             // yields 8, which is returned as 0.008.
-            double m = ((((m_6 * uTrunk) + m_0) * uTrunk) + m_1) * uTrunk + m_2;
+            double m = ((((a * uTrunk) + b) * uTrunk) + c) * uTrunk + d;
             return m / 1000;
 		}
 
@@ -197,8 +197,8 @@ namespace SegPlan.Data
         {
             // Only the version is stored; the coefficients come from the XML node the parameter is
             // built from.
-            int m_nVersion = _serializeVers;
-            clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref m_nVersion);
+            int version = _serializeVers;
+            clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref version);
             return true;
         }//clsParamFktCoeff::Serialize
         #endregion ISerialize members

@@ -37,7 +37,7 @@ namespace SegPlan.Data
 		}
 
 		public clsParamFormatedText(clsParamFormatedText srcObj)
-		: base((clsStdParameter)srcObj)
+		: base(srcObj)
 		{
 			this._strFontFamily = srcObj._strFontFamily;
 			this._fFontSize     = srcObj._fFontSize;

@@ -112,12 +112,12 @@ namespace SegPlan.Data
         /// </summary>
         public override clsPropertyEditorElement CreatePropertyEditor()
         {
-            ctlTxtBoxParam param = new ctlTxtBoxParam(this);
+            ctlTxtBoxParam editor = new ctlTxtBoxParam(this);
             // Stops the user typing past the limit in the editor.
-            param.TextBox.MaxLength = _maxLength;
+            editor.TextBox.MaxLength = _maxLength;
             // Each call registers one more editor in _assignedControls.
-            _assignedControls.Add(param);
-            return param;
+            _assignedControls.Add(editor);
+            return editor;
         }
 
         /// <summary>

@@ -26,9 +26,9 @@ namespace SegPlan.Data
 
         public clsPointFLine(clsPointFLine Obj)
         {
-            foreach (PointF obj in Obj)
+            foreach (PointF point in Obj)
             {
-                Add(obj);
+                Add(point);
             }
         }
 
@@ -38,14 +38,14 @@ namespace SegPlan.Data
         /// </summary>
         public clsPointFLine(XmlNode lineNode)
         {
-            var xmlNodeList = lineNode.SelectNodes("Point");
-            if (xmlNodeList != null)
+            var pointNodes = lineNode.SelectNodes("Point");
+            if (pointNodes != null)
             {
-                foreach (XmlNode node in xmlNodeList)
+                foreach (XmlNode node in pointNodes)
                 {
-                    var value = (float)XmlConvert.ToDouble(node.Attributes.GetNamedItem("x").Value);
-                    var num = (float)XmlConvert.ToDouble(node.Attributes.GetNamedItem("y").Value);
-                    Add(new PointF(value, num));
+                    var x = (float)XmlConvert.ToDouble(node.Attributes.GetNamedItem("x").Value);
+                    var y = (float)XmlConvert.ToDouble(node.Attributes.GetNamedItem("y").Value);
+                    Add(new PointF(x, y));
                 }
             }
         }
@@ -96,19 +96,19 @@ namespace SegPlan.Data
         /// </summary>
         public bool XMLSerialize(bool bWrite, XmlDocument xDoc, XmlElement XElement)
         {
-            var num = 0;
-            clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref num);
+            var version = _serializeVers;
+            clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref version);
             if (bWrite)
             {
                 for (var i = 0; i < Count; i++)
                 {
-                    var obj = this[i];
+                    var point = this[i];
                     var element = xDoc.CreateElement("PointF" + i);
                     var xmlAttribute = xDoc.CreateAttribute("x");
-                    xmlAttribute.Value = XmlConvert.ToString(obj.X);
+                    xmlAttribute.Value = XmlConvert.ToString(point.X);
                     element.Attributes.Append(xmlAttribute);
                     xmlAttribute = xDoc.CreateAttribute("y");
-                    xmlAttribute.Value = XmlConvert.ToString(obj.Y);
+                    xmlAttribute.Value = XmlConvert.ToString(point.Y);
                     element.Attributes.Append(xmlAttribute);
                     XElement.AppendChild(element);
                 }
@@ -119,11 +119,10 @@ namespace SegPlan.Data
                 foreach (XmlNode childNode in XElement.ChildNodes)
                 {
                     var xmlAttribute = childNode.Attributes["x"];
-                    var value = XmlConvert.ToSingle(xmlAttribute.Value);
+                    var x = XmlConvert.ToSingle(xmlAttribute.Value);
                     xmlAttribute = childNode.Attributes["y"];
-                    var num1 = XmlConvert.ToSingle(xmlAttribute.Value);
-                    var obj = new PointF(value, num1);
-                    Add(obj);
+                    var y = XmlConvert.ToSingle(xmlAttribute.Value);
+                    Add(new PointF(x, y));
                 }
             }
             return true;
@@ -135,18 +134,18 @@ namespace SegPlan.Data
         /// </summary>
         public static clsPointLine ReadLine(XmlNode lineNode)
         {
-            var clsPointLine = new clsPointLine();
-            var xmlNodeList = lineNode.SelectNodes("Point");
-            if (xmlNodeList != null)
+            var pointLine = new clsPointLine();
+            var pointNodes = lineNode.SelectNodes("Point");
+            if (pointNodes != null)
             {
-                foreach (XmlNode node in xmlNodeList)
+                foreach (XmlNode node in pointNodes)
                 {
-                    var value = XmlConvert.ToInt32(node.Attributes.GetNamedItem("x").Value);
-                    var num = XmlConvert.ToInt32(node.Attributes.GetNamedItem("y").Value);
-                    clsPointLine.Add(new Point(value, num));
+                    var x = XmlConvert.ToInt32(node.Attributes.GetNamedItem("x").Value);
+                    var y = XmlConvert.ToInt32(node.Attributes.GetNamedItem("y").Value);
+                    pointLine.Add(new Point(x, y));
                 }
             }
-            return clsPointLine;
+            return pointLine;
         }
     }
 }

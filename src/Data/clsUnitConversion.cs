@@ -31,8 +31,8 @@ namespace SegPlan.Data
             {
                 return val;
             }
-            var obj = hashConvert[key] as ConversionDelegate;
-            return obj(val);
+            var conversion = hashConvert[key] as ConversionDelegate;
+            return conversion(val);
         }
 
         private static double ConvertTemperatureCelsiusToFahrenheit(double val)

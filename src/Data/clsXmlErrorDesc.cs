@@ -24,10 +24,10 @@ namespace SegPlan.Data
 				
 				// anlegen des ErrorDef-Keys
 				att= ReferenceNode.Attributes.GetNamedItem("errorDefIDKey");
-				_key= (string)att.Value;
+				_key= att.Value;
 
 				att= ReferenceNode.Attributes.GetNamedItem("errorDefType");
-				switch ((string)att.Value)
+				switch (att.Value)
 				{
 					case "Task": _type= enumErrorType.Task; break;
 					case "Warning": _type= enumErrorType.Warning; break;
