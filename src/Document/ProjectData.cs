@@ -72,7 +72,7 @@ namespace SegPlan.Document {
         private bool _preventEvent = true;
         private bool _inDestruction;
 
-        private ProjectDataDelegate al;
+        private ProjectDataDelegate _onProjectDataChange;
         #endregion
 
         #region Constructor/Destructor
@@ -173,10 +173,10 @@ namespace SegPlan.Document {
         #region Event-Management
         public event ProjectDataDelegate OnProjectDataChange{
             add{
-                al += value;
+                _onProjectDataChange += value;
             }
             remove{
-                al -= value;
+                _onProjectDataChange -= value;
             }
         }
         #endregion
@@ -342,8 +342,8 @@ namespace SegPlan.Document {
             _bIsDirty = newDirty;
             _segment.Shadow.Changed = true;
             if(_preventEvent==false) {
-                if(( al != null ) ) {
-                    al(this, idEType);
+                if(( _onProjectDataChange != null ) ) {
+                    _onProjectDataChange(this, idEType);
                 }
             }
         }
@@ -621,16 +621,16 @@ namespace SegPlan.Document {
                     // update isDirty Flag, Update Log, Update Report
                     // collect infos from all checker elements
                     foreach (string key in _checker.Shadow.GetKeys()) {
-                        clsSegElement SegElement = (clsSegElement)_checker.Shadow[key];
+                        clsSegElement shadowElem = _checker.Shadow[key];
                         clsSegElement targetElem = _segment[key];
-                        if (SegElement != null && targetElem != null) {
-                            if (targetElem.Cable != null && SegElement.Cable != null) {
-                                targetElem.Cable.Errors = SegElement.Cable.Errors;
-                                targetElem.Cable.TrunkLine = SegElement.Cable.TrunkLine;
-                                targetElem.Cable.CheckerData = SegElement.Cable.CheckerData;
+                        if (shadowElem != null && targetElem != null) {
+                            if (targetElem.Cable != null && shadowElem.Cable != null) {
+                                targetElem.Cable.Errors = shadowElem.Cable.Errors;
+                                targetElem.Cable.TrunkLine = shadowElem.Cable.TrunkLine;
+                                targetElem.Cable.CheckerData = shadowElem.Cable.CheckerData;
                             }
-                            targetElem.Device.Errors = SegElement.Device.Errors;
-                            targetElem.Device.CheckerData = SegElement.Device.CheckerData;
+                            targetElem.Device.Errors = shadowElem.Device.Errors;
+                            targetElem.Device.CheckerData = shadowElem.Device.CheckerData;
                         }
                     }
 

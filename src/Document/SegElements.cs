@@ -231,16 +231,16 @@ namespace SegPlan.Document
 		/// </summary>
 		public void DisconnectChildElement(string rootKey, string childKey, string replaceKey)
 		{
-			clsSegElement elementRoot = (clsSegElement)this[rootKey];
-            clsSegElement elementChild_ = (clsSegElement)this[replaceKey];
+			clsSegElement elementRoot = this[rootKey];
+            clsSegElement elementReplace = this[replaceKey];
 
 			if (elementRoot.OutputKey == childKey)
 			{
 				elementRoot.OutputKey = replaceKey;
-				if (elementChild_ != null)
+				if (elementReplace != null)
 				{
-					elementChild_.InputKey = rootKey;
-					fireSegElementChange(elementChild_, enumElementChangeType.ecConnectionChange);
+					elementReplace.InputKey = rootKey;
+					fireSegElementChange(elementReplace, enumElementChangeType.ecConnectionChange);
 				}
 				fireSegElementChange(elementRoot, enumElementChangeType.ecConnectionChange);
 			}
@@ -251,10 +251,10 @@ namespace SegPlan.Document
 					if (elementRoot.GetSpurKey(i) == childKey)
 					{
 						elementRoot.SetSpurKey(i, replaceKey);
-						if (elementChild_ != null)
+						if (elementReplace != null)
 						{
-							elementChild_.InputKey = rootKey;
-							fireSegElementChange(elementChild_, enumElementChangeType.ecConnectionChange);
+							elementReplace.InputKey = rootKey;
+							fireSegElementChange(elementReplace, enumElementChangeType.ecConnectionChange);
 						}
 						fireSegElementChange(elementRoot, enumElementChangeType.ecConnectionChange);
 						return;
@@ -339,7 +339,7 @@ namespace SegPlan.Document
 
 		public bool XMLSerialize(bool bWrite, XmlDocument xDoc, XmlElement XElement)
 		{
-			int Ver = 0;
+			int Ver = _serializeVers;
 			bool MissingDevice = false;
 
 			clsSerialize.SerializeAttribute(bWrite, xDoc, XElement, "Ver", ref Ver);

@@ -291,8 +291,8 @@ namespace SegPlan.Document
 
 		private void doBuildErrorLogTable()
 		{
-			DataSet DataSet_ = clsGlobals.ErrorLog.GetStdDataSet();
-			DataTable table = DataSet_.Tables[0];
+			DataSet dataSet = clsGlobals.ErrorLog.GetStdDataSet();
+			DataTable table = dataSet.Tables[0];
 
 			// An execution error replaces the whole log with one row, and any per-element results
 			// are left out.
@@ -325,7 +325,7 @@ namespace SegPlan.Document
 							table.Rows.Add(doBuildErrorLogRow(table, element.Cable.Tag.StrValue, key, err));
 				}
 			}
-			_errorLogDataSet = DataSet_;
+			_errorLogDataSet = dataSet;
 		}
 
 		private DataRow doBuildErrorLogRow(DataTable Table, string Tag, string Key, clsXmlErrorDesc err)

@@ -212,8 +212,8 @@ namespace SegPlan.SegmentEditor
 
 		public override void Move(int x ,int y)
 		{
-			_location.X = (int)(_location.X + x);
-			_location.Y = (int)(_location.Y + y);
+			_location.X = _location.X + x;
+			_location.Y = _location.Y + y;
 			this.fireVisibleObjectChange(true);
 		}
 

@@ -267,14 +267,14 @@ namespace SegPlan.SegmentEditor
 		
 		private void AddNote(Point pos)
 		{
-			clsVONote dummy = new clsVONote();
+			clsVONote note = new clsVONote();
 			// Index 0 holds the description box, because it is added first when the list is
 			// created. Inserting at index 1 puts the note before devices, so it is painted beneath
 			// them and found after them by the reverse hit test.
-			_visibleObjects.Insert(1, dummy);
-			onVisibleObjectChange(dummy, true);
-			dummy.Position = pos;
-			doSelectObject(dummy);
+			_visibleObjects.Insert(1, note);
+			onVisibleObjectChange(note, true);
+			note.Position = pos;
+			doSelectObject(note);
 		}
 		
 		public void AddDevice(XmlNode DevNode)
@@ -319,35 +319,35 @@ namespace SegPlan.SegmentEditor
 		{
 			// The bitmap spans from the origin to the far edge of the drawing, because it is
 			// painted at offset 0,0.
-			Bitmap emf = new Bitmap(_drawingBounds.Right, _drawingBounds.Bottom, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-			Graphics gr = Graphics.FromImage(emf);
+			Bitmap bmp = new Bitmap(_drawingBounds.Right, _drawingBounds.Bottom, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			Graphics gr = Graphics.FromImage(bmp);
 			gr.FillRectangle(GUIObjs.StdWhiteBrush, 0, 0, _drawingBounds.Right, _drawingBounds.Bottom);
 			doPaint(new Point(0, 0), gr, true);
 			gr.Dispose();
-			return emf;
+			return bmp;
 		}
 		
 		public System.Drawing.Imaging.Metafile GetMetafile()
 		{
-			Bitmap emf = new Bitmap(_drawingBounds.Right, _drawingBounds.Bottom, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-			Graphics tgr = Graphics.FromImage(emf);
+			Bitmap bmp = new Bitmap(_drawingBounds.Right, _drawingBounds.Bottom, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			Graphics tgr = Graphics.FromImage(bmp);
 			IntPtr hDC = tgr.GetHdc();
 			// The metafile is recorded against the bitmap's device context. The metafile's
 			// Graphics is disposed before that context is released.
-			System.Drawing.Imaging.Metafile emf2 = new System.Drawing.Imaging.Metafile(hDC, System.Drawing.Imaging.EmfType.EmfPlusDual);
-			Graphics gr = Graphics.FromImage(emf2);
+			System.Drawing.Imaging.Metafile metafile = new System.Drawing.Imaging.Metafile(hDC, System.Drawing.Imaging.EmfType.EmfPlusDual);
+			Graphics gr = Graphics.FromImage(metafile);
 			doPaint(new Point(0, 0), gr, true);
 			gr.Dispose();
 			tgr.ReleaseHdc(hDC);
 			tgr.Dispose();
-			return emf2;
+			return metafile;
 		}
 		
 		private void CopyToClipboard()
 		{
-			System.Drawing.Imaging.Metafile emf2 = GetMetafile();
-			ClipboardMetafileHelper.PutEnhMetafileOnClipboard(emf2);
-			emf2.Dispose();
+			System.Drawing.Imaging.Metafile metafile = GetMetafile();
+			ClipboardMetafileHelper.PutEnhMetafileOnClipboard(metafile);
+			metafile.Dispose();
 		}
 		
 		public void ActivatePropertyEditor(bool bShow)
@@ -683,10 +683,10 @@ namespace SegPlan.SegmentEditor
 					{
 						_bDragStarted = false;
 						_strDragItemId = "";
-						Point dummy = new Point();
-						dummy.X = _currentVisibleObject.DrawingRect.Left;
-						dummy.Y = _currentVisibleObject.DrawingRect.Top;
-						_currentVisibleObject.MouseUp(dummy, _modifiers);
+						Point dropPoint = new Point();
+						dropPoint.X = _currentVisibleObject.DrawingRect.Left;
+						dropPoint.Y = _currentVisibleObject.DrawingRect.Top;
+						_currentVisibleObject.MouseUp(dropPoint, _modifiers);
 					}
 				}
 				else
@@ -1496,8 +1496,8 @@ namespace SegPlan.SegmentEditor
 		
 		private void doSearchNewConnection(clsVisibleObject vo)
 		{
-			clsConnectionSearch CSarchr = new clsConnectionSearch(_visibleObjects, vo, _theDocument.ProjectData);
-			CSarchr.PerformChanges();
+			clsConnectionSearch search = new clsConnectionSearch(_visibleObjects, vo, _theDocument.ProjectData);
+			search.PerformChanges();
 		}
 		
 		#endregion
