@@ -170,8 +170,8 @@ namespace SegPlan.Checker
                         doSetError(obj, "errDartWrongDevice");                    
                     }
                 }
-                // countsAsMaster must keep the master state until the count below. For power supplies it is
-                // replaced by the integrated-master setting.
+                // countsAsMaster must keep the master state until the count below. For power
+                // supplies it is replaced by the integrated-master setting.
                 bool countsAsMaster = obj.Device.Type == SegPlan.Data.enumDeviceType.dtMaster;
                 if (countsAsMaster && ((SegPlan.Data.clsDevMaster)(obj.Device)).Redundant)
                 {

@@ -85,9 +85,9 @@ namespace SegPlan.Printing
 
         /// <summary>
         /// Prints one sheet per call and moves the offset one sheet width to the right. When the
-        /// drawing reports no items at the new offset, it starts the next row at the draw area's X and bumps
-        /// the row counter. When the next row is empty as well, printing stops. Example: with
-        /// bounds 700 wide, sheets are printed at X = 0, 700, 1400 until NoMoreItems holds.
+        /// drawing reports no items at the new offset, it starts the next row at the draw area's X
+        /// and bumps the row counter. When the next row is empty as well, printing stops. Example:
+        /// with bounds 700 wide, sheets are printed at X = 0, 700, 1400 until NoMoreItems holds.
         /// </summary>
         private void doPrintPage(PrintPageEventArgs e)
         {
