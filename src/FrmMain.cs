@@ -889,11 +889,15 @@ namespace SegPlan
 			InitializeDockPannels ();
 			if (!LoadCfgData ())
 			{
+				// Without a catalog the program cannot work: the splash is closed and the program
+				// ends once the parser report has been shown.
+				_splash.Close (this);
+				Application.Exit ();
 				return;
 			}
 
-			// MainFrame is set only after the catalog has loaded. If loading fails, the method
-			// returns before this point.
+			// MainFrame is set only after the catalog has loaded. If loading fails, the program
+			// ends before this point.
 			clsGlobals.MainFrame = this;
 
 			// Read settings from registry

@@ -110,8 +110,8 @@ namespace SegPlan.Checker
                     return _chkResult;
             }
 
-            // This walks every object from _root on each recursive call, so one device can get the
-            // same error once per visited node.
+            // The handheld is placed at SCObj, so every object from _root is checked again for
+            // each placement; an error whose key a device already holds is not added twice.
             res = CalculatePowerDist(SCObj);
             _root.IterateThroughAllSubObjects(checkCurrentAndVoltageLimits, null);
             if (res > _chkResult)
@@ -160,8 +160,8 @@ namespace SegPlan.Checker
             }
 
             clsDevPowerSupply ps = obj.Device as clsDevPowerSupply;
-            // pdd is not null-checked here, so a power supply with no DeviceData would throw.
-            if (ps != null && pdd.InputCurrentIs > ps.MinOuputCurrentValue)
+            // A power supply with no DeviceData has no current to compare and is passed over.
+            if (ps != null && pdd != null && pdd.InputCurrentIs > ps.MinOuputCurrentValue)
             {
                 clsXmlErrorDesc err = new clsXmlErrorDesc(clsGlobals.ErrorDescs["errCurrentToHigh"]);
                 d = ps.MinOuputCurrentValue*c_currFact;

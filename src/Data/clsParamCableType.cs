@@ -120,11 +120,12 @@ namespace SegPlan.Data
 				if (tempNode != null)
 					valueChangedTo = tempNode.Value;
 			}
-			// The change event fires only when the referenced device ID differs from the current
-			// one. Re-reading the same cable stays silent.
+			// The node is always taken, so the same cable read under another segment root points
+			// into that tree. The change event fires only when the referenced device ID differs
+			// from the current one. Re-reading the same cable stays silent.
+			_cableDevNode = node;
 			if (valueChangedTo != curName)
 			{
-				_cableDevNode = node;
 				fireChangedEvents();
 			}
 			return true;

@@ -1726,12 +1726,19 @@ namespace SegPlan.DeviceCatalogEditor
 				// With a null resolver, imported files are not allowed to load external DTDs or
 				// entities.
 				deviceCatalog.XmlResolver = null;
-				// A malformed file throws from Load. This method does not catch it.
-				deviceCatalog.Load(strFileName);
+				// A file that is not well-formed is refused with a message, and nothing is imported.
+				try
+				{
+					deviceCatalog.Load(strFileName);
 				
-				_userCatalog.DeserializeProjectCatalog(deviceCatalog);
-				UpdateDevices();
-				bImported = true;
+					_userCatalog.DeserializeProjectCatalog(deviceCatalog);
+					UpdateDevices();
+					bImported = true;
+				}
+				catch (Xml.XmlException)
+				{
+					MessageBox.Show(DeviceCatalogEditor_Strings.UserCatalog_Import, DeviceCatalogEditor_Strings.Import_Title, MessageBoxButtons.OK);
+				}
 			}
 			// Brings the editor back to the front after the file dialog closes.
 			Activate();

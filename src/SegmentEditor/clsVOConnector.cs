@@ -186,11 +186,13 @@ namespace SegPlan.SegmentEditor
 		}
 
 		/// <summary>
-		/// Setting both connectors to null goes through the setters, which unsubscribe the change
-		/// handlers before the object is dropped.
+		/// The cable's handlers are removed here; setting both connectors to null goes through the
+		/// setters, which unsubscribe the connectors' change handlers before the object is dropped.
 		/// </summary>
 		public override void PrepareDelete()
 		{
+			_cable.OnParameterChange -= _evCableChanged;
+			_cable.OnCheckerDataChanged -= _evRelChanged;
 			_cable = null;
 			RelatedConnector = null;
 			ConnectedConnector = null;
@@ -748,11 +750,12 @@ namespace SegPlan.SegmentEditor
 			// testen in welchem der vier Dreiecke sich der Mauszeiger befindet
 			int iTriangle;
 			// With a vertical or horizontal cable the diagonal test cannot split the space, so
-			// only the side of the line decides the triangle.
+			// only the side of the line decides the triangle; the line is taken relative to the
+			// related connector, like newPos2.
 			if (_endPoint.X == _startPoint.X)
-				iTriangle = (newPos2.X > _endPoint.X) ? 3 : 2;
+				iTriangle = (newPos2.X > _endPoint.X - _related.Position.X) ? 3 : 2;
 			else if (_endPoint.Y == _startPoint.Y)
-				iTriangle = (newPos2.Y > _endPoint.Y) ? 1 : 0;
+				iTriangle = (newPos2.Y > _endPoint.Y - _related.Position.Y) ? 1 : 0;
 			else
 				if (newPos2.Y < (p2.Y - newPos2.X + p2.X)) 
 					iTriangle =  (newPos2.Y < (p2.Y + newPos2.X - p2.X)) ? 0 : 2;

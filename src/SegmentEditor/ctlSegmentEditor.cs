@@ -561,7 +561,9 @@ namespace SegPlan.SegmentEditor
 		private void ctlSegmentEditor_DragLeave(object sender, System.EventArgs e)
 		{
 			_bForceToolTip = false;
-			if (_selectedObject == null)
+			// Only a drag from the device tree has created a device; a foreign drag leaves the
+			// selection alone.
+			if (_selectedObject == null || !_bDragStarted)
 				return ;
 			// Removes the device created on DragEnter. _bDragStarted is still true at this point,
 			// which lets the deletion pass even when CanDelete is false, so it must be reset only
@@ -1071,7 +1073,8 @@ namespace SegPlan.SegmentEditor
 			}
 			if (bSelectedObjectVisible && _currentVisibleObject != null)
 			{
-				Rectangle rcControl = new Rectangle(this.Location, this.Size);
+				// In client coordinates, like the mouse point it is tested with.
+				Rectangle rcControl = new Rectangle(Point.Empty, this.Size);
 				// Edge auto-scroll happens only while the object is moving and the mouse is inside
 				// the control.
 				if (_currentVisibleObject.IsMoving && rcControl.Contains(this.PointToClient(Control.MousePosition)))
@@ -1195,9 +1198,10 @@ namespace SegPlan.SegmentEditor
 			// Keeps the same relative scroll position when the scroll extent changes. For example,
 			// with an old extent of 1000, a scroll of 200 and no correction, a new extent of 2000
 			// gives 400. When cutting empty space, the view centre is kept instead: with a
-			// 400-wide client, (200+200)/1000*2000-200 = 600.
-			xScroll = (xScroll + xCorrect) / this.AutoScrollMinSize.Width;
-			yScroll = (yScroll + yCorrect) / this.AutoScrollMinSize.Height;
+			// 400-wide client, (200+200)/1000*2000-200 = 600. Before the first extent is set there
+			// is no position to keep, and the relative position is 0.
+			xScroll = this.AutoScrollMinSize.Width == 0 ? 0 : (xScroll + xCorrect) / this.AutoScrollMinSize.Width;
+			yScroll = this.AutoScrollMinSize.Height == 0 ? 0 : (yScroll + yCorrect) / this.AutoScrollMinSize.Height;
 			newScrollPosition.X = iRound(nSize.Width * xScroll - xCorrect);
 			newScrollPosition.Y = iRound(nSize.Height * yScroll - yCorrect);
 			if (bCutEmptySpace)

@@ -202,6 +202,13 @@ namespace SegPlan.Tests
 				_program.Ui(() => UserCatalogLoader.Instance().Document.NodeInserted -= watch);
 				Assert.Equal(new[] { "User field device" }, Texts(devices));
 				Assert.Contains(DeviceCatalogEditor_Strings.Progress_Import, progress);
+
+				// A file that is not well-formed catalog data is refused with a message.
+				File.WriteAllText(file, "<UserCatalog>");
+				_program.ClickButton(editor, "_btnImportCatalog");
+				AnswerFileDialog(file);
+				Answer("OK");
+				Assert.Equal(new[] { "User field device" }, Texts(devices));
 				CloseEditor(editor, "No");
 			}
 			finally

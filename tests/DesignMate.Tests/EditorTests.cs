@@ -72,6 +72,19 @@ namespace SegPlan.Tests
 				DragFromTree(doc, "Field devices", "Transmitter", false, new Point(300, 250));
 				Assert.Equal(2, _program.Ui(() => doc.ProjectData.Segment.Count));
 				Assert.Null(Object(doc, "(T003)"));
+
+				// A file dragged over the drawing and out again leaves the selected device alone.
+				Point box = _program.Ui(() => Object(doc, "T002").Position);
+				Click(doc, new Point(box.X + 13, box.Y + 13));
+				Assert.Equal("T002", _program.Ui(() => Selected(doc).Key));
+				_program.Ui(() =>
+				{
+					ctlSegmentEditor editor = doc.EditorView.SegmentEditor;
+					Point s = editor.PointToScreen(new Point(300, 250));
+					Raise(editor, "OnDragEnter", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { "/tmp/segment.txt" }), 0, s.X, s.Y, DragDropEffects.Copy, DragDropEffects.None));
+					Raise(editor, "OnDragLeave", EventArgs.Empty);
+				});
+				Assert.Equal(2, _program.Ui(() => doc.ProjectData.Segment.Count));
 			});
 		}
 
@@ -362,6 +375,10 @@ namespace SegPlan.Tests
 						dialog.DialogResult = DialogResult.OK;
 					});
 				Assert.Equal("FOUNDATION fieldbus H1: Hazardous area", _program.Ui(() => doc.ProjectData.SegmentType.StrValue));
+				// A device placed afterwards gets its cable from the new segment type too.
+				PlaceByEnter("Field devices", "Generic");
+				Document.clsSegElement placed = _program.Ui(() => doc.ProjectData.Segment["T002"]);
+				Assert.Equal(_program.Ui(() => placed.Device.SegmentXPath), _program.Ui(() => placed.Cable.SegmentXPath));
 			});
 		}
 
